@@ -1,0 +1,81 @@
+namespace Mars.inPhoto.Core.Services
+{
+    using System;
+    using System.Reactive.Concurrency;
+    using System.Reactive.Linq;
+    using System.Windows.Forms;
+
+    using Mars.inPhoto.Core.Controls;
+    using Mars.inPhoto.Core.Properties;
+
+    /// <summary>
+    /// Every method shows a modal box on the UI scheduler and blocks the calling thread until it
+    /// closes.
+    /// </summary>
+    public class MessagingService : IMessagingService
+    {
+        /// <summary>
+        /// Lazy, so the scheduler is resolved only when the first message is shown.
+        /// </summary>
+        private readonly Lazy<IScheduler> uiScheduler;
+
+        public MessagingService(Lazy<IScheduler> uiScheduler)
+        {
+            this.uiScheduler = uiScheduler;
+        }
+
+        public void Info(string message)
+        {
+            Func<DialogResult> f = () => MessageBox.Show(message, Resources.Common_Info, MessageBoxButtons.OK, MessageBoxIcon.Information);
+            Observable.Start(f, this.uiScheduler.Value).First();
+        }
+
+        public void Error(string message)
+        {
+            Func<DialogResult> f = () => MessageBox.Show(message, Resources.Common_Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            Observable.Start(f, this.uiScheduler.Value).First();
+        }
+
+        public void Warn(string message)
+        {
+            Func<DialogResult> f = () => MessageBox.Show(message, Resources.Common_Warning, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            Observable.Start(f, this.uiScheduler.Value).First();
+        }
+
+        public bool ErrorDialog(string message)
+        {
+            Func<DialogResult> f = () => MessageBox.Show(message, Resources.Common_Error, MessageBoxButtons.OKCancel, MessageBoxIcon.Error);
+            // True only when OK is pressed. Cancel or closing the box gives false.
+            return Observable.Start(f, this.uiScheduler.Value).Select(result => result == DialogResult.OK).First();
+        }
+
+        public bool WarnDialog(string message)
+        {
+            Func<DialogResult> f = () => MessageBox.Show(message, Resources.Common_Warning, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning);
+            return Observable.Start(f, this.uiScheduler.Value).Select(result => result == DialogResult.OK).First();
+        }
+
+        public bool InputDialog(string title, string description, out string input)
+        {
+            // Out and ref parameters cannot be captured by a lambda, so a local carries the value
+            // and is copied back after the dialog.
+            string input2 = null;
+            var f = new Func<bool>(() => Controls.InputDialog.ShowDialog(title, description, out input2));
+            bool result = Observable.Start(f, this.uiScheduler.Value).First();
+
+            input = input2;
+            return result;
+        }
+
+        public bool NumberInputDialog(string title, string description, int minValue, int maxValue, ref int value)
+        {
+            // Seeded with the caller's value, which is passed into the dialog.
+            int value2 = value;
+            var f = new Func<bool>(() => Controls.NumberInputDialog.ShowDialog(title, description, minValue, maxValue, ref value2));
+            bool result = Observable.Start(f, this.uiScheduler.Value).First();
+
+            value = value2;
+            return result;
+        }
+    }
+}

@@ -84,6 +84,10 @@ namespace Mars.inPhoto.Ps
         }
 
         public event EventHandler<PlayingStartedEventArgs> PlayingStarted = (s, e) => {};
+        protected void OnPlayingStarted()
+        {
+            PlayingStarted(this, new PlayingStartedEventArgs());
+        }
 
         public event EventHandler<PlayingFinishedEventArgs> PlayingFinished = (s, e) => {};
 

@@ -7,6 +7,7 @@ using System.Reactive;
 using System.Drawing;
 using Mars.Common;
 using Mars.Common.Tools;
+using Mars.Common.LangRes;
 using Mars.inPhoto.Core;
 using Mars.inPhoto.Core.Protection;
 using Mars.inPhoto.Core.Processing;

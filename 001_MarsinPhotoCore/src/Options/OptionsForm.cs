@@ -38,7 +38,8 @@ namespace Mars.inPhoto.Core.Options
 			this.pages.AddRange(pages);
 
 			var includedPages = new List<IOptionPage>();
-			foreach (TabPage item in tabControl.TabPages)
+			// A copy: Mono's TabPageCollection enumerates live, so removing skips the next tab.
+			foreach (TabPage item in tabControl.TabPages.Cast<TabPage>().ToList())
 			{
 				IOptionPage page = item.Controls.OfType<IOptionPage>().Single();
 

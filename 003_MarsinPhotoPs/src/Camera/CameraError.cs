@@ -1,0 +1,8 @@
+namespace Mars.inPhoto.Ps.Camera
+{
+    public enum CameraError
+    {
+        None,
+        Disconnected
+    }
+}

@@ -8,9 +8,6 @@ namespace Mars.inPhoto.Core
     using Mars.Common.Logging;
     using Mars.inPhoto.Core.Processing;
 
-    /// <summary>
-    /// The observables of IApplicationController, raised by the subclass through the On* methods.
-    /// </summary>
     public abstract class ApplicationControllerBase : IApplicationController
     {
         private readonly Subject<Unit> previewStarted = new Subject<Unit>();
@@ -33,35 +30,17 @@ namespace Mars.inPhoto.Core
 
         public ICameraList CameraList { get; set; }
 
-        public IObservable<Unit> PreviewStarted
-        {
-            get { return this.previewStarted; }
-        }
+        public IObservable<Unit> PreviewStarted { get { return this.previewStarted; } }
 
-        public IObservable<Bitmap> NextPreviewFrame
-        {
-            get { return this.nextPreviewFrame; }
-        }
+        public IObservable<Bitmap> NextPreviewFrame { get { return this.nextPreviewFrame; } }
 
-        public IObservable<CaptureResult> CaptureCompleted
-        {
-            get { return this.captureCompleted; }
-        }
+        public IObservable<CaptureResult> CaptureCompleted { get { return this.captureCompleted; } }
 
-        public IObservable<bool> CameraConnected
-        {
-            get { return this.cameraConnected; }
-        }
+        public IObservable<bool> CameraConnected { get { return this.cameraConnected; } }
 
-        public IObservable<Unit> ReconnectRequested
-        {
-            get { return this.reconnectRequested; }
-        }
+        public IObservable<Unit> ReconnectRequested { get { return this.reconnectRequested; } }
 
-        public IObservable<Unit> ImageCaptureRequested
-        {
-            get { return this.imageCaptureRequested; }
-        }
+        public IObservable<Unit> ImageCaptureRequested { get { return this.imageCaptureRequested; } }
 
         public abstract void ConfigureWorker();
 

@@ -1,5 +1,6 @@
 namespace Mars.Tests.Core
 {
+    using System.Globalization;
     using System.IO;
     using System.Linq;
     using System.Windows.Forms;
@@ -40,6 +41,7 @@ namespace Mars.Tests.Core
         public void SettingSavedThroughPageSurvivesReload()
         {
             Settings.Default.FaceTrackingSpeed = 9;
+            Settings.Default.Save();
             using (var form = new OptionsForm(new IOptionPage[] { new ProcessingOptionsPage() }))
             {
                 ShowPage<ProcessingOptionsPage>(form).Reset();
@@ -48,6 +50,13 @@ namespace Mars.Tests.Core
 
             Settings.Default.Reload();
             Assert.Equal(5, Settings.Default.FaceTrackingSpeed);
+        }
+
+        [Fact]
+        public void RussianStringsShipBesideEnglish()
+        {
+            Assert.Equal("Файл", Resources.ResourceManager.GetString("Main_MenuFile", new CultureInfo("ru")));
+            Assert.Equal("File", Resources.ResourceManager.GetString("Main_MenuFile", CultureInfo.InvariantCulture));
         }
     }
 }

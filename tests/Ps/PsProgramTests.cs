@@ -2,12 +2,14 @@ namespace Mars.Tests.Ps
 {
     using System;
     using System.Diagnostics;
+    using System.IO;
     using System.Linq;
     using System.Threading;
     using System.Windows.Forms;
 
     using Autofac;
 
+    using Mars.Common;
     using Mars.Common.LangRes;
     using Mars.inPhoto.Core;
     using Mars.inPhoto.Core.Controls;
@@ -29,6 +31,7 @@ namespace Mars.Tests.Ps
     {
         private readonly Thread ui;
         private readonly ManualResetEvent started = new ManualResetEvent(false);
+        private readonly string[] newFiles;
 
         public MainForm Form { get; private set; }
         public IContainer Container { get; private set; }
@@ -36,6 +39,10 @@ namespace Mars.Tests.Ps
 
         public PsProgramFixture()
         {
+            this.newFiles = new[] { "Core", "Ps" }
+                .Select(x => Path.Combine(AppInfo.DataFolder, x + ".settings.xml"))
+                .Where(x => !File.Exists(x))
+                .ToArray();
             Environment.SetEnvironmentVariable("MARS_CAMERA_COUNT", "2");
             Environment.SetEnvironmentVariable("MARS_CAMERA_SCENE", null);
             this.ui = new Thread(() =>
@@ -49,7 +56,7 @@ namespace Mars.Tests.Ps
             });
             this.ui.SetApartmentState(ApartmentState.STA);
             this.ui.Start();
-            this.started.WaitOne();
+            Assert.True(this.started.WaitOne(60000), "the main window did not show");
             this.WaitFor(() => this.LiveView.Image != null);
         }
 
@@ -88,11 +95,18 @@ namespace Mars.Tests.Ps
             }
         }
 
+        /// <summary>
+        /// The settings files the program wrote go unless they were there before.
+        /// </summary>
         public void Dispose()
         {
             this.Click(CoreResources.Main_MenuExit);
             this.ui.Join();
             this.Container.Dispose();
+            foreach (var file in this.newFiles)
+            {
+                File.Delete(file);
+            }
         }
     }
 
@@ -170,6 +184,26 @@ namespace Mars.Tests.Ps
 
             this.program.Click(CoreResources.NextCamera);
             this.program.WaitFor(() => this.program.Controller.CurrentCameraID == first);
+        }
+
+        [Fact]
+        public void UnpluggingTheCurrentCameraReconnectsToTheOneLeft()
+        {
+            if (this.program.Controller.CurrentCameraID != "SIM2")
+            {
+                this.program.Click(CoreResources.NextCamera);
+                this.program.WaitFor(() => this.program.Controller.CurrentCameraID == "SIM2");
+            }
+
+            Environment.SetEnvironmentVariable("MARS_CAMERA_COUNT", "1");
+            try
+            {
+                this.program.WaitFor(() => this.program.Controller.CurrentCameraID == "SIM1");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MARS_CAMERA_COUNT", "2");
+            }
         }
     }
 }

@@ -16,7 +16,7 @@ namespace Mars.inPhoto.Core.Processing
         public class Params
         {
             /// <summary>
-            /// With fromSettings the values come from Settings; otherwise the caller sets them.
+            /// fromSettings: filled from Settings; else the caller sets them.
             /// </summary>
             public Params(bool fromSettings)
             {
@@ -39,7 +39,7 @@ namespace Mars.inPhoto.Core.Processing
             public bool UseImageCounter { get; set; }
 
             /// <summary>
-            /// One folder for the chosen date parts (e.g. 2024-05) instead of one folder per part.
+            /// One folder for the chosen date parts, e.g. 2024-05.
             /// </summary>
             public bool FlattenDate { get; set; }
 

@@ -11,9 +11,6 @@ namespace Mars.inPhoto.Core.Processing
     using Mars.Common.Logging;
     using Mars.inPhoto.Core.Properties;
 
-    /// <summary>
-    /// Runs the processors over live frames and over captured pictures.
-    /// </summary>
     public class Worker
     {
         private readonly object syncRoot = new object();
@@ -43,8 +40,7 @@ namespace Mars.inPhoto.Core.Processing
         }
 
         /// <summary>
-        /// The frame stays the camera's. Processors draw on a copy, which NextFrame gets and which
-        /// is disposed afterwards.
+        /// The frame stays the camera's; NextFrame gets the copy the processors drew on.
         /// </summary>
         public void CameraNextFrame(Bitmap frame)
         {
@@ -61,8 +57,7 @@ namespace Mars.inPhoto.Core.Processing
         }
 
         /// <summary>
-        /// The copy the processors drew on (demo text, rotation) is processed and sent. The file
-        /// itself is left alone.
+        /// Sends the copy the processors drew on (demo text, rotation); the file is left alone.
         /// </summary>
         public CaptureResult ProcessCaptured(string file, ICaptureDestination destination)
         {

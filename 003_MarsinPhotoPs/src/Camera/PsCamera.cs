@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Globalization;
 using System.Threading;
 using Mars.Common.Exceptions;
+using Mars.Common.Tools;
 using Stubs.Camera;
 
 namespace Mars.inPhoto.Ps.Camera
@@ -17,6 +18,7 @@ namespace Mars.inPhoto.Ps.Camera
         readonly CameraInfo info;
         readonly SimulatedCamera device;
         volatile bool paused;
+        volatile string lastShot;
         bool playing;
         bool disposed;
 
@@ -86,15 +88,19 @@ namespace Mars.inPhoto.Ps.Camera
             }
         }
 
+        /// <summary>
+        /// The shot stays until the next one or until the camera goes, so the picture is processed first.
+        /// </summary>
         public override void Capture()
         {
+            DeleteLastShot();
             ThreadPool.QueueUserWorkItem(_ =>
             {
                 string file = null;
                 Exception error = null;
                 try
                 {
-                    file = device.Shoot();
+                    file = lastShot = device.Shoot();
                     ParametersData.BatteryLevel_Gui = GetBatteryLevel();
                 }
                 catch (Exception ex)
@@ -103,6 +109,12 @@ namespace Mars.inPhoto.Ps.Camera
                 }
                 OnCaptureCompleted(file, error);
             });
+        }
+
+        void DeleteLastShot()
+        {
+            if (lastShot != null)
+                IOUtils.TryDeleteFile(lastShot);
         }
 
         ParametersData.BatteryLevel GetBatteryLevel()
@@ -160,6 +172,7 @@ namespace Mars.inPhoto.Ps.Camera
             device.ShootButtonPressed -= DeviceShootButtonPressed;
             device.Lost -= DeviceLost;
             Stop();
+            DeleteLastShot();
             OnDisposed();
         }
     }

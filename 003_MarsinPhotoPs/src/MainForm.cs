@@ -10,7 +10,9 @@ namespace Mars.inPhoto.Ps
         readonly Panel mainPanel = new Panel { Dock = DockStyle.Fill };
         readonly Panel rightPanel = new Panel { Dock = DockStyle.Right, Width = 180 };
         readonly StatusStrip statusStrip = new StatusStrip();
-        readonly ToolStripStatusLabel statusLabel = new ToolStripStatusLabel { Spring = true, TextAlign = ContentAlignment.MiddleLeft };
+        // not empty: Mono sizes an empty status strip 5 px high until the first status, so the live
+        // view the presenter measures at Load would be too tall for the View menu's sizes
+        readonly ToolStripStatusLabel statusLabel = new ToolStripStatusLabel { Spring = true, TextAlign = ContentAlignment.MiddleLeft, Text = " " };
         readonly ContextMenuStrip trayMenu = new ContextMenuStrip();
         readonly NotifyIcon trayIcon = new NotifyIcon();
 
@@ -60,6 +62,12 @@ namespace Mars.inPhoto.Ps
         /// </summary>
         public void SetLocked(bool locked)
         {
+        }
+
+        // Mono lets a set Size go below MinimumSize (the View menu's 10 %); Windows clamps it
+        protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+        {
+            base.SetBoundsCore(x, y, System.Math.Max(width, MinimumSize.Width), System.Math.Max(height, MinimumSize.Height), specified);
         }
 
         protected override void Dispose(bool disposing)

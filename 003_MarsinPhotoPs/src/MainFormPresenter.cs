@@ -7,10 +7,11 @@ namespace Mars.inPhoto.Ps
     public class MainFormPresenter : MainFormPresenterBase
     {
         /// <summary>
-        /// The base enables every command this program has.
+        /// The base enables every command this program has; the settings commands stay off while locked.
         /// </summary>
         protected override void UpdateInterfaceInternal(bool enable, bool allowCameraOperations)
         {
+            miOptions.Enabled = miProcessingSettings.Enabled = btnProcessingSettings.Enabled = enable && !AuthService.LockedMode;
         }
     }
 }

@@ -15,6 +15,7 @@ using Mars.inPhoto.Core.Messaging;
 using Mars.inPhoto.Core.Options;
 using Mars.inPhoto.Core.Processing;
 using Mars.inPhoto.Core.Profiles;
+using Mars.inPhoto.Core.Services;
 using Mars.inPhoto.Core.Twain;
 using Mars.inPhoto.Core.UI;
 using CoreSettings = Mars.inPhoto.Core.Properties.Settings;
@@ -37,9 +38,13 @@ namespace Mars.inPhoto.Ps
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
 
-            ProfileStore.Register(new CoreModuleAppSettings());
+            var core = new CoreModuleAppSettings();
+            ProfileStore.Register(core);
             ProfileStore.Register(new IMPModuleAppSettings());
             ProfileStore.Register(new PSModuleAppSettings());
+            // the main window marks the profile changed on Core's event: processing and camera settings are in it too
+            IMPModuleAppSettings.LatestProfileModified += (s, e) => core.LatestProfileModifiedCallback();
+            PSModuleAppSettings.LatestProfileModified += (s, e) => core.LatestProfileModifiedCallback();
 
             var form = new MainForm();
             using (var container = BuildContainer(form))
@@ -67,7 +72,9 @@ namespace Mars.inPhoto.Ps
         {
             var builder = new ContainerBuilder();
             var assemblies = new[] { typeof(IService).Assembly, typeof(IApplicationController).Assembly, typeof(ImageProcessor).Assembly, typeof(Program).Assembly };
-            Func<Type, bool> shared = t => t.GetCustomAttributes(typeof(ServiceMetaAttribute), true).Cast<ServiceMetaAttribute>().Any(m => m.Shared);
+            // one busy indicator: only the presenter gives it its parent, the timer shows it too
+            Func<Type, bool> shared = t => typeof(IBusyIndicatorService).IsAssignableFrom(t)
+                || t.GetCustomAttributes(typeof(ServiceMetaAttribute), true).Cast<ServiceMetaAttribute>().Any(m => m.Shared);
 
             builder.RegisterAssemblyTypes(assemblies)
                 .Where(t => typeof(IService).IsAssignableFrom(t) && !shared(t))

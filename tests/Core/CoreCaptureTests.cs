@@ -173,6 +173,19 @@ namespace Mars.Tests.Core
         }
 
         [Fact]
+        public void ClipboardHoldsThePictureAfterTheCallerDisposesIt()
+        {
+            using (var picture = new Bitmap(30, 20))
+            {
+                new ClipboardCaptureDestination(Scheduler.Immediate).Send(picture, new PropertyItem[0]);
+            }
+
+            // a paste serializes the image the clipboard kept: it must not be the disposed one
+            Assert.True(System.Windows.Forms.Clipboard.ContainsImage());
+            System.Windows.Forms.Clipboard.GetData(System.Windows.Forms.DataFormats.Bitmap);
+        }
+
+        [Fact]
         public void UnreadableCaptureFailsAndDemoCheckThrows()
         {
             Assert.Equal(CaptureResult.Failed, this.worker.ProcessCaptured(Path.Combine(this.Dir, "none.jpg"), this));

@@ -174,6 +174,16 @@ namespace Mars.Tests.Ps
         }
 
         [Fact]
+        public void UpdateAeAfDisablesTheCommandsWhileTheCameraRefocuses()
+        {
+            var presenter = (MainFormPresenterBase)this.program.Container.Resolve<IMainFormPresenter>();
+            this.program.WaitFor(() => this.program.Ui(() => presenter.IsUpdateAeAfEnabled));
+            this.program.Form.BeginInvoke(new Action(presenter.UpdateAeAf));
+            this.program.WaitFor(() => !presenter.IsUpdateAeAfEnabled && !presenter.IsCaptureToFileEnabled);
+            this.program.WaitFor(() => this.program.Ui(() => presenter.IsUpdateAeAfEnabled && presenter.IsCaptureToFileEnabled));
+        }
+
+        [Fact]
         public void NextCameraSwitchesToTheOtherCamera()
         {
             var first = this.program.Controller.CurrentCameraID;

@@ -61,9 +61,10 @@ namespace Mars.Common.Profiles
                 var root = this.Read();
                 foreach (SettingsPropertyValue value in collection)
                 {
-                    // Mono serializes a setting never read as an empty string: only changed values
+                    // Mono serializes a setting never read as an empty string, and marks a defaulted
+                    // one read (not a primitive) dirty with no serialized value: only changed values
                     // are written, the file keeps the others.
-                    if (!value.IsDirty)
+                    if (!value.IsDirty || value.UsingDefaultValue)
                     {
                         continue;
                     }

@@ -20,11 +20,12 @@ namespace Mars.inPhoto.Core.CaptureDestinations
         }
 
         /// <summary>
-        /// The clipboard needs the STA UI thread; waits there until the picture is set.
+        /// The clipboard needs the STA UI thread; waits there until the picture is set. A copy,
+        /// because Mono's clipboard keeps the image, which the caller disposes.
         /// </summary>
         public CaptureResult Send(Image image, IEnumerable<PropertyItem> propertyItems)
         {
-            this.uiScheduler.ScheduleAndWait(() => Clipboard.SetImage(image));
+            this.uiScheduler.ScheduleAndWait(() => Clipboard.SetImage(new Bitmap(image)));
             return CaptureResult.Success;
         }
     }

@@ -4,6 +4,7 @@ namespace Mars.inPhoto.Core.Processing
     using System.Collections.Generic;
     using System.Drawing;
     using System.Drawing.Imaging;
+    using System.IO;
     using System.Linq;
 
     public static class Exif
@@ -23,6 +24,24 @@ namespace Mars.inPhoto.Core.Processing
             {
                 item.Value = perInch;
                 image.SetPropertyItem(item);
+            }
+        }
+
+        /// <summary>
+        /// libgdiplus writes no density into the JFIF header; puts a positive dpi there.
+        /// </summary>
+        public static void SetFileResolution(string file, int dpi)
+        {
+            using (var stream = File.Open(file, FileMode.Open, FileAccess.ReadWrite))
+            {
+                var header = new byte[18];
+                if (dpi <= 0 || stream.Read(header, 0, 18) < 18 || header[3] != 0xE0 || header[6] != (byte)'J')
+                {
+                    return;
+                }
+
+                stream.Position = 13;
+                stream.Write(new[] { (byte)1, (byte)(dpi >> 8), (byte)dpi, (byte)(dpi >> 8), (byte)dpi }, 0, 5);
             }
         }
     }

@@ -234,6 +234,7 @@ namespace Mars.inPhoto.Core.Processing
                     }
 
                     image.Save(this.tempFileName, strategy.Encoder, strategy.EncoderParams);
+                    Exif.SetFileResolution(this.tempFileName, Settings.Default.SetImageResolution ? Settings.Default.ImageResolution : 0);
                 }
                 catch (Exception e)
                 {

@@ -73,7 +73,7 @@ namespace Mars.inPhoto.Core.Processing
                 }
 
                 context.Preview = (Bitmap)context.Source.Clone();
-                this.Run(context, mode => mode == ProcessorMode.CaptureOnly || mode == ProcessorMode.IsParallel);
+                this.Run(context, mode => mode == ProcessorMode.IsParallel);
 
                 picture = context.Preview;
                 if (Settings.Default.EnableImageProcessing)
@@ -83,6 +83,12 @@ namespace Mars.inPhoto.Core.Processing
                         picture = p.Process();
                     }
                 }
+
+                // after the crop, so the demo text cannot be cut off
+                var preview = context.Preview;
+                context.Preview = picture;
+                this.Run(context, mode => mode == ProcessorMode.CaptureOnly);
+                context.Preview = preview;
 
                 return destination.Send(picture, context.PropertyItems);
             }

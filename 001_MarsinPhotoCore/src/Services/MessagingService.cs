@@ -24,35 +24,44 @@ namespace Mars.inPhoto.Core.Services
             this.uiScheduler = uiScheduler;
         }
 
+        /// <summary>
+        /// Inline when the caller is on the UI thread, which would otherwise wait for itself.
+        /// </summary>
+        private IObservable<T> Start<T>(Func<T> f)
+        {
+            var control = this.uiScheduler.Value as ControlScheduler;
+            return control != null && !control.Control.InvokeRequired ? Observable.Return(f()) : Observable.Start(f, this.uiScheduler.Value);
+        }
+
         public void Info(string message)
         {
             Func<DialogResult> f = () => MessageBox.Show(message, Resources.Common_Info, MessageBoxButtons.OK, MessageBoxIcon.Information);
-            Observable.Start(f, this.uiScheduler.Value).First();
+            this.Start(f).First();
         }
 
         public void Error(string message)
         {
             Func<DialogResult> f = () => MessageBox.Show(message, Resources.Common_Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
-            Observable.Start(f, this.uiScheduler.Value).First();
+            this.Start(f).First();
         }
 
         public void Warn(string message)
         {
             Func<DialogResult> f = () => MessageBox.Show(message, Resources.Common_Warning, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-            Observable.Start(f, this.uiScheduler.Value).First();
+            this.Start(f).First();
         }
 
         public bool ErrorDialog(string message)
         {
             Func<DialogResult> f = () => MessageBox.Show(message, Resources.Common_Error, MessageBoxButtons.OKCancel, MessageBoxIcon.Error);
             // True only when OK is pressed. Cancel or closing the box gives false.
-            return Observable.Start(f, this.uiScheduler.Value).Select(result => result == DialogResult.OK).First();
+            return this.Start(f).Select(result => result == DialogResult.OK).First();
         }
 
         public bool WarnDialog(string message)
         {
             Func<DialogResult> f = () => MessageBox.Show(message, Resources.Common_Warning, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning);
-            return Observable.Start(f, this.uiScheduler.Value).Select(result => result == DialogResult.OK).First();
+            return this.Start(f).Select(result => result == DialogResult.OK).First();
         }
 
         public bool InputDialog(string title, string description, out string input)
@@ -61,7 +70,7 @@ namespace Mars.inPhoto.Core.Services
             // and is copied back after the dialog.
             string input2 = null;
             var f = new Func<bool>(() => Controls.InputDialog.ShowDialog(title, description, out input2));
-            bool result = Observable.Start(f, this.uiScheduler.Value).First();
+            bool result = this.Start(f).First();
 
             input = input2;
             return result;
@@ -72,7 +81,7 @@ namespace Mars.inPhoto.Core.Services
             // Seeded with the caller's value, which is passed into the dialog.
             int value2 = value;
             var f = new Func<bool>(() => Controls.NumberInputDialog.ShowDialog(title, description, minValue, maxValue, ref value2));
-            bool result = Observable.Start(f, this.uiScheduler.Value).First();
+            bool result = this.Start(f).First();
 
             value = value2;
             return result;

@@ -15,7 +15,6 @@ using Mars.inPhoto.Core.Messaging;
 using Mars.inPhoto.Core.Options;
 using Mars.inPhoto.Core.Processing;
 using Mars.inPhoto.Core.Profiles;
-using Mars.inPhoto.Core.Services;
 using Mars.inPhoto.Core.Twain;
 using Mars.inPhoto.Core.UI;
 using CoreSettings = Mars.inPhoto.Core.Properties.Settings;
@@ -72,9 +71,7 @@ namespace Mars.inPhoto.Ps
         {
             var builder = new ContainerBuilder();
             var assemblies = new[] { typeof(IService).Assembly, typeof(IApplicationController).Assembly, typeof(ImageProcessor).Assembly, typeof(Program).Assembly };
-            // one busy indicator: only the presenter gives it its parent, the timer shows it too
-            Func<Type, bool> shared = t => typeof(IBusyIndicatorService).IsAssignableFrom(t)
-                || t.GetCustomAttributes(typeof(ServiceMetaAttribute), true).Cast<ServiceMetaAttribute>().Any(m => m.Shared);
+            Func<Type, bool> shared = t => t.GetCustomAttributes(typeof(ServiceMetaAttribute), true).Cast<ServiceMetaAttribute>().Any(m => m.Shared);
 
             builder.RegisterAssemblyTypes(assemblies)
                 .Where(t => typeof(IService).IsAssignableFrom(t) && !shared(t))

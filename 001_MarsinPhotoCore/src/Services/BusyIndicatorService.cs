@@ -4,6 +4,7 @@ namespace Mars.inPhoto.Core.Services
     using System.Drawing;
     using System.Reactive.Concurrency;
     using System.Windows.Forms;
+    using Mars.Common;
     using Mars.Common.Tools;
     using Mars.inPhoto.Core.Controls;
     using System.Reactive.Linq;
@@ -11,6 +12,7 @@ namespace Mars.inPhoto.Core.Services
     /// <summary>
     /// SetParent must be called before Show or Close, because both use the parent.
     /// </summary>
+    [ServiceMeta(Shared = true)]
     internal class BusyIndicatorService : IBusyIndicatorService
     {
         private readonly IScheduler scheduler;

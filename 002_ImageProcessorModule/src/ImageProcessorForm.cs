@@ -124,7 +124,8 @@ namespace ImageProcessorModule
         }
 
         /// <summary>
-        /// The dragged crop gives the zoom and the offsets; its shape then snaps back to the ratio.
+        /// The dragged crop gives the zoom and the offsets; when a percent changes, its shape snaps to the ratio.
+        /// Steps that change no percent are kept, so a slow drag follows the mouse.
         /// </summary>
         private void OnCropChanged(object sender, EventArgs e)
         {
@@ -132,9 +133,14 @@ namespace ImageProcessorModule
             var face = processor.FaceRectangle;
             var r = crop.Rectangle;
             Func<double, int> percent = v => (int)Math.Round(Math.Max(0, Math.Min(100, v * 100)));
-            settings.ZoomV2 = Math.Max(1, percent((double)face.Height / r.Height));
-            settings.HorizontalOffsetV2 = percent((face.X + face.Width / 2.0 - r.X) / r.Width);
-            settings.VerticalOffsetV2 = percent((face.Y + face.Height / 2.0 - r.Y) / r.Height);
+            var zoom = Math.Max(1, percent((double)face.Height / r.Height));
+            var horizontal = percent((face.X + face.Width / 2.0 - r.X) / r.Width);
+            var vertical = percent((face.Y + face.Height / 2.0 - r.Y) / r.Height);
+            if (zoom == settings.ZoomV2 && horizontal == settings.HorizontalOffsetV2 && vertical == settings.VerticalOffsetV2)
+                return;
+            settings.ZoomV2 = zoom;
+            settings.HorizontalOffsetV2 = horizontal;
+            settings.VerticalOffsetV2 = vertical;
         }
 
         private void RefreshEditors()

@@ -1,4 +1,5 @@
 using Mars.Common;
+using Mars.inPhoto.Core.Properties;
 using Mars.inPhoto.Core.UI;
 
 namespace Mars.inPhoto.Ps
@@ -12,6 +13,13 @@ namespace Mars.inPhoto.Ps
         protected override void UpdateInterfaceInternal(bool enable, bool allowCameraOperations)
         {
             miOptions.Enabled = miProcessingSettings.Enabled = btnProcessingSettings.Enabled = enable && !AuthService.LockedMode;
+        }
+
+        protected override void CameraConnected(bool connected)
+        {
+            base.CameraConnected(connected);
+            if (connected && Settings.Default.CameraSettingsVisible && IsMainFormVisible)
+                CameraSettingsUI.Show();
         }
     }
 }

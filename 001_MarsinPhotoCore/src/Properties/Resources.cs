@@ -21,7 +21,8 @@ namespace Mars.inPhoto.Core.Properties
         }
 
         /// <summary>
-        /// Blank placeholders: the menu items show their text.
+        /// Blank placeholders: the menu items show their text. The Help item shows only its image,
+        /// so that one is a plain filled square.
         /// </summary>
         public static Bitmap AdminPasswordImage
         {
@@ -30,7 +31,16 @@ namespace Mars.inPhoto.Core.Properties
 
         public static Bitmap HelpImage
         {
-            get { return new Bitmap(16, 16); }
+            get
+            {
+                var image = new Bitmap(16, 16);
+                using (var g = Graphics.FromImage(image))
+                {
+                    g.Clear(Color.SteelBlue);
+                }
+
+                return image;
+            }
         }
 
         internal static string Get([CallerMemberName] string name = null)

@@ -949,6 +949,11 @@ namespace Mars.inPhoto.Core.UI
 		private void OnNextPreviewFrame(Bitmap frame)
 		{
 			liveViewSurface.Image = frame;
+			if (shouldCapture)
+			{
+				shouldCapture = false;
+				CaptureInCurrentMode();
+			}
 		}
 
 		public virtual void UpdateAeAf()

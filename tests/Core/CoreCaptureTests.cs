@@ -27,12 +27,12 @@ namespace Mars.Tests.Core
             {
                 "ImageFolder", "ImagePrefix", "ImageCounter", "UseImageCounter", "OverwriteExistingImage", "LimitImageSize",
                 "ImageSizeLimit", "SeparateYear", "SeparateMonth", "SeparateDay", "FlattenDate", "AskBeforeSave",
-                "EnableImageProcessing", "FaceTrackingSpeed", "SetImageResolution"
+                "EnableImageProcessing", "FaceTrackingSpeed", "SetImageResolution", "CloseOnCapture", "HideToTray"
             };
 
         private readonly Dictionary<string, object> saved = Names.ToDictionary(n => n, n => Settings.Default[n]);
 
-        protected readonly string Dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+        public readonly string Dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
 
         protected CoreSettingsScope()
         {
@@ -46,7 +46,7 @@ namespace Mars.Tests.Core
             s.EnableImageProcessing = false;
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             foreach (var pair in this.saved)
             {

@@ -34,6 +34,15 @@ namespace Mars.Tests.Ipm
                     Mouse(picture, "OnMouseUp", centre);
                     Assert.True(Settings.Default.HorizontalOffsetV2 < offset);
 
+                    // ten 1-px steps of the bottom edge, each under half a percent, still grow the crop
+                    var zoom = Settings.Default.ZoomV2;
+                    var crop = processor.CropRectangle;
+                    var bottom = new Point(crop.X + crop.Width / 2, crop.Bottom);
+                    Mouse(picture, "OnMouseDown", bottom);
+                    for (var y = 1; y <= 10; y++) Mouse(picture, "OnMouseMove", new Point(bottom.X, bottom.Y + y));
+                    Mouse(picture, "OnMouseUp", bottom);
+                    Assert.True(Settings.Default.ZoomV2 < zoom - 1);
+
                     ImageProcessor.LockedMode = true;
                     Assert.All(controls.OfType<NumericUpDown>(), b => Assert.False(b.Enabled));
                     Assert.False(picture.Enabled);

@@ -1,7 +1,10 @@
 namespace Mars.Tests.Ps
 {
     using System;
+    using System.Collections.Generic;
     using System.Diagnostics;
+    using System.Drawing;
+    using System.Drawing.Imaging;
     using System.IO;
     using System.Linq;
     using System.Threading;
@@ -13,21 +16,27 @@ namespace Mars.Tests.Ps
     using Mars.Common.LangRes;
     using Mars.inPhoto.Core;
     using Mars.inPhoto.Core.Controls;
+    using Mars.inPhoto.Core.Processing;
+    using Mars.inPhoto.Core.Twain;
     using Mars.inPhoto.Core.UI;
     using Mars.inPhoto.Ps;
     using Mars.inPhoto.Ps.Camera;
+    using Mars.Tests.Core;
     using Stubs.Camera;
 
     using Xunit;
 
     using CoreResources = Mars.inPhoto.Core.Properties.Resources;
     using CoreSettings = Mars.inPhoto.Core.Properties.Settings;
+    using IpmSettings = ImageProcessorModule.Properties.Settings;
     using PsSettings = Mars.inPhoto.Ps.Properties.Settings;
 
     /// <summary>
-    /// The program as Program.Main starts it, on its own UI thread, with two simulated cameras.
+    /// The program as Program.Main starts it, on its own UI thread, with two simulated cameras that see face.jpg
+    /// on the left of a wider grey scene.
+    /// Captures go to the settings scope's folder; the window stays after a capture.
     /// </summary>
-    public class PsProgramFixture : IDisposable
+    public class PsProgramFixture : CoreSettingsScope
     {
         private readonly Thread ui;
         private readonly ManualResetEvent started = new ManualResetEvent(false);
@@ -44,7 +53,19 @@ namespace Mars.Tests.Ps
                 .Where(x => !File.Exists(x))
                 .ToArray();
             Environment.SetEnvironmentVariable("MARS_CAMERA_COUNT", "2");
-            Environment.SetEnvironmentVariable("MARS_CAMERA_SCENE", null);
+            var scene = Path.Combine(this.Dir, "scene.png");
+            using (var picture = new Bitmap(360, 240))
+            using (var g = Graphics.FromImage(picture))
+            {
+                g.Clear(Color.Gray);
+                g.DrawImage(Ipm.IpmImageProcessorTests.Face(), 0, 0, 240, 240);
+                picture.Save(scene);
+            }
+
+            Environment.SetEnvironmentVariable("MARS_CAMERA_SCENE", scene);
+            CoreSettings.Default.EnableImageProcessing = true;
+            CoreSettings.Default.CloseOnCapture = false;
+            CoreSettings.Default.CameraSettingsVisible = false;
             this.ui = new Thread(() =>
             {
                 this.Form = new MainForm();
@@ -55,9 +76,15 @@ namespace Mars.Tests.Ps
                 Application.Run(this.Form);
             });
             this.ui.SetApartmentState(ApartmentState.STA);
+            this.ui.IsBackground = true;
             this.ui.Start();
             Assert.True(this.started.WaitOne(60000), "the main window did not show");
             this.WaitFor(() => this.LiveView.Image != null);
+        }
+
+        public MainFormPresenterBase Presenter
+        {
+            get { return (MainFormPresenterBase)this.Container.Resolve<IMainFormPresenter>(); }
         }
 
         public LiveViewSurface LiveView
@@ -85,6 +112,18 @@ namespace Mars.Tests.Ps
             });
         }
 
+        /// <summary>
+        /// Whether a pixel of the live view's current picture passes the test.
+        /// </summary>
+        public bool Shows(Func<Color, bool> test)
+        {
+            return this.Ui(() =>
+            {
+                var image = (Bitmap)this.LiveView.Image;
+                return Enumerable.Range(0, image.Width * image.Height).Any(i => test(image.GetPixel(i % image.Width, i / image.Width)));
+            });
+        }
+
         public void WaitFor(Func<bool> condition)
         {
             var watch = Stopwatch.StartNew();
@@ -98,11 +137,17 @@ namespace Mars.Tests.Ps
         /// <summary>
         /// The settings files the program wrote go unless they were there before.
         /// </summary>
-        public void Dispose()
+        public override void Dispose()
         {
-            this.Click(CoreResources.Main_MenuExit);
-            this.ui.Join();
+            if (!this.Form.IsDisposed)
+            {
+                this.Click(CoreResources.Main_MenuExit);
+            }
+
+            // in this process the UI thread does not always leave Application.Run after the window closes
+            this.ui.Join(10000);
             this.Container.Dispose();
+            base.Dispose();
             foreach (var file in this.newFiles)
             {
                 File.Delete(file);
@@ -110,13 +155,20 @@ namespace Mars.Tests.Ps
         }
     }
 
-    public class PsProgramTests : IClassFixture<PsProgramFixture>
+    public class PsProgramTests : IClassFixture<PsProgramFixture>, ICaptureDestination
     {
         private readonly PsProgramFixture program;
+        private Bitmap captured;
 
         public PsProgramTests(PsProgramFixture program)
         {
             this.program = program;
+        }
+
+        public CaptureResult Send(Image image, IEnumerable<PropertyItem> propertyItems)
+        {
+            this.captured = new Bitmap(image);
+            return CaptureResult.Success;
         }
 
         [Fact]
@@ -164,6 +216,11 @@ namespace Mars.Tests.Ps
 
                 Assert.Equal("400", device.GetParam("ISOSpeed_id"));
                 Assert.Equal("400", PsSettings.Default.CPISOSpeed);
+
+                // another camera chosen as the Select dialog does: the window closes with the old one and opens with the new
+                var other = this.program.Controller.CameraList.Get().First(x => x.ID != device.Id);
+                this.program.Ui(() => { this.program.Controller.ConnectCamera(other); return 0; });
+                this.program.WaitFor(() => this.program.Ui(() => this.program.Controller.CurrentCameraID == other.ID && Application.OpenForms.OfType<CameraSettingsForm>().Any()));
             }
             finally
             {
@@ -171,6 +228,83 @@ namespace Mars.Tests.Ps
                 PsSettings.Default.CPISOSpeed = before;
                 PsSettings.Default.Save();
             }
+        }
+
+        [Fact]
+        public void LiveViewGreysOutsideTheCropFramesItByFitAndMarksAMissedFace()
+        {
+            Func<Color, Func<Color, bool>> pen = c => x => x.ToArgb() == c.ToArgb();
+            this.program.WaitFor(() => this.program.Shows(pen(Color.Green)));
+            Assert.True(this.program.Ui(() => ((Bitmap)this.program.LiveView.Image).GetPixel(2, 2)).GetSaturation() == 0);
+            Assert.True(this.program.Shows(x => x.R > x.B + 60));
+
+            IpmSettings.Default.ZoomV2 = 10;
+            try
+            {
+                this.program.WaitFor(() => this.program.Shows(pen(Color.Red)));
+                this.program.Click(CoreResources.Main_RotateRight);
+                this.program.WaitFor(() => this.program.Ui(() => ((Bitmap)this.program.LiveView.Image).GetPixel(20, 20)) == Color.FromArgb(255, 255, 0)
+                    && !this.program.Shows(pen(Color.Red)));
+            }
+            finally
+            {
+                IpmSettings.Default.Reload();
+                this.program.Click(CoreResources.Main_ResetRotation);
+            }
+        }
+
+        [Fact]
+        public void ExposureControlPaintsZebraOnThePreviewButNotOnTheCapture()
+        {
+            Func<Color, bool> zebra = x => x.ToArgb() == Color.Blue.ToArgb() || x.ToArgb() == Color.Red.ToArgb();
+            this.program.Click(CoreResources.Main_ExposureControl);
+            try
+            {
+                this.program.WaitFor(() => this.program.Shows(x => x.ToArgb() == Color.Blue.ToArgb()) && this.program.Shows(x => x.ToArgb() == Color.Red.ToArgb()));
+                this.program.Ui(() => this.program.Controller.CaptureImage(this));
+                this.program.WaitFor(() => this.captured != null);
+                var capture = this.captured;
+                Assert.False(Enumerable.Range(0, capture.Width * capture.Height).Any(i => zebra(capture.GetPixel(i % capture.Width, i / capture.Width))));
+            }
+            finally
+            {
+                this.program.Click(CoreResources.Main_ExposureControl);
+            }
+        }
+
+        [Fact]
+        public void CaptureRequestTakesOnePictureWithTheNextFrame()
+        {
+            this.program.Presenter.Capture();
+            var file = Path.Combine(this.program.Dir, "cap_0007.jpg");
+            this.program.WaitFor(() => File.Exists(file));
+            Thread.Sleep(1000);
+            Assert.Single(Directory.GetFiles(this.program.Dir, "*.jpg"));
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void CompactModeHidesButtonsAndMenuAndPreviewSizeScalesTheLiveView()
+        {
+            Func<int> buttons = () => this.program.Ui(() => this.program.Form.RightPanel.Controls[0].Controls.Cast<Control>().Count(x => x.Visible));
+            var before = buttons();
+            this.program.Click(CoreResources.Main_CompactMode);
+            try
+            {
+                Assert.Equal(before - 3, buttons());
+                Assert.False(this.program.Ui(() => this.program.Form.MainMenu.Visible));
+                Assert.NotNull(this.program.Ui(() => this.program.LiveView.ContextMenu));
+            }
+            finally
+            {
+                this.program.Ui(() => { this.program.Presenter.SetCompactMode(false); return 0; });
+            }
+
+            // the window's frame is measured once at start, so the live view may come out a few pixels larger
+            this.program.Click("200%");
+            var size = this.program.Ui(() => this.program.LiveView.Size);
+            Assert.InRange(size.Width, 640, 660);
+            Assert.InRange(size.Height, 480, 495);
         }
 
         [Fact]
@@ -214,6 +348,67 @@ namespace Mars.Tests.Ps
             {
                 Environment.SetEnvironmentVariable("MARS_CAMERA_COUNT", "2");
             }
+        }
+    }
+
+    public class PsProgramTwainTests : IClassFixture<PsProgramFixture>
+    {
+        private readonly PsProgramFixture program;
+
+        public PsProgramTwainTests(PsProgramFixture program)
+        {
+            this.program = program;
+        }
+
+        [Fact]
+        public void CaptureToTwainOnlyInTwainModeWritesThePictureAndSignalsTheDataSource()
+        {
+            var presenter = this.program.Presenter;
+            Assert.False(this.program.Ui(() => presenter.IsCaptureToTwainEnabled));
+            File.Delete(TwainMessenger.ImageFile);
+            using (var ready = new Semaphore(0, 1, AppInfo.ProductName + ".ImageReady"))
+            {
+                presenter.OnTwainStart();
+                try
+                {
+                    Func<bool> enabled = () => this.program.Ui(() => presenter.IsCaptureToTwainEnabled);
+                    this.program.WaitFor(enabled);
+                    this.program.Click(CoreResources.Main_CaptureToTwain);
+                    Assert.True(ready.WaitOne(30000));
+                    Assert.True(File.Exists(TwainMessenger.ImageFile));
+                    this.program.WaitFor(enabled);
+                }
+                finally
+                {
+                    presenter.OnTwainEnd();
+                }
+            }
+        }
+    }
+
+    public class PsProgramTrayTests : IClassFixture<PsProgramFixture>
+    {
+        private readonly PsProgramFixture program;
+
+        public PsProgramTrayTests(PsProgramFixture program)
+        {
+            this.program = program;
+        }
+
+        [Fact]
+        public void CloseHidesToTheTrayAndEndsTheProgramWithoutHideToTray()
+        {
+            CoreSettings.Default.HideToTray = true;
+            this.program.Ui(() => { this.program.Form.Close(); return 0; });
+            Assert.False(this.program.Ui(() => this.program.Form.Visible));
+            Assert.True(this.program.Ui(() => this.program.Form.TrayIcon.Visible));
+
+            this.program.Ui(() => { this.program.Form.TrayMenu.Items.Cast<ToolStripItem>().First(x => x.Text == CoreResources.Tray_Restore).PerformClick(); return 0; });
+            Assert.True(this.program.Ui(() => this.program.Form.Visible));
+
+            CoreSettings.Default.HideToTray = false;
+            this.program.Ui(() => { this.program.Form.Close(); return 0; });
+            this.program.WaitFor(() => this.program.Form.IsDisposed);
         }
     }
 }

@@ -112,16 +112,22 @@ namespace Mars.Tests.Ps
             });
         }
 
+        public static Func<Color, bool> Is(Color colour)
+        {
+            return x => x.ToArgb() == colour.ToArgb();
+        }
+
+        public static bool Any(Bitmap image, Func<Color, bool> test)
+        {
+            return Enumerable.Range(0, image.Width * image.Height).Any(i => test(image.GetPixel(i % image.Width, i / image.Width)));
+        }
+
         /// <summary>
         /// Whether a pixel of the live view's current picture passes the test.
         /// </summary>
         public bool Shows(Func<Color, bool> test)
         {
-            return this.Ui(() =>
-            {
-                var image = (Bitmap)this.LiveView.Image;
-                return Enumerable.Range(0, image.Width * image.Height).Any(i => test(image.GetPixel(i % image.Width, i / image.Width)));
-            });
+            return this.Ui(() => Any((Bitmap)this.LiveView.Image, test));
         }
 
         public void WaitFor(Func<bool> condition)
@@ -233,18 +239,17 @@ namespace Mars.Tests.Ps
         [Fact]
         public void LiveViewGreysOutsideTheCropFramesItByFitAndMarksAMissedFace()
         {
-            Func<Color, Func<Color, bool>> pen = c => x => x.ToArgb() == c.ToArgb();
-            this.program.WaitFor(() => this.program.Shows(pen(Color.Green)));
+            this.program.WaitFor(() => this.program.Shows(PsProgramFixture.Is(Color.Green)));
             Assert.True(this.program.Ui(() => ((Bitmap)this.program.LiveView.Image).GetPixel(2, 2)).GetSaturation() == 0);
             Assert.True(this.program.Shows(x => x.R > x.B + 60));
 
             IpmSettings.Default.ZoomV2 = 10;
             try
             {
-                this.program.WaitFor(() => this.program.Shows(pen(Color.Red)));
+                this.program.WaitFor(() => this.program.Shows(PsProgramFixture.Is(Color.Red)));
                 this.program.Click(CoreResources.Main_RotateRight);
                 this.program.WaitFor(() => this.program.Ui(() => ((Bitmap)this.program.LiveView.Image).GetPixel(20, 20)) == Color.FromArgb(255, 255, 0)
-                    && !this.program.Shows(pen(Color.Red)));
+                    && !this.program.Shows(PsProgramFixture.Is(Color.Red)));
             }
             finally
             {
@@ -256,15 +261,14 @@ namespace Mars.Tests.Ps
         [Fact]
         public void ExposureControlPaintsZebraOnThePreviewButNotOnTheCapture()
         {
-            Func<Color, bool> zebra = x => x.ToArgb() == Color.Blue.ToArgb() || x.ToArgb() == Color.Red.ToArgb();
+            Func<Color, bool> blue = PsProgramFixture.Is(Color.Blue), red = PsProgramFixture.Is(Color.Red);
             this.program.Click(CoreResources.Main_ExposureControl);
             try
             {
-                this.program.WaitFor(() => this.program.Shows(x => x.ToArgb() == Color.Blue.ToArgb()) && this.program.Shows(x => x.ToArgb() == Color.Red.ToArgb()));
+                this.program.WaitFor(() => this.program.Shows(blue) && this.program.Shows(red));
                 this.program.Ui(() => this.program.Controller.CaptureImage(this));
                 this.program.WaitFor(() => this.captured != null);
-                var capture = this.captured;
-                Assert.False(Enumerable.Range(0, capture.Width * capture.Height).Any(i => zebra(capture.GetPixel(i % capture.Width, i / capture.Width))));
+                Assert.False(PsProgramFixture.Any(this.captured, x => blue(x) || red(x)));
             }
             finally
             {
@@ -310,7 +314,7 @@ namespace Mars.Tests.Ps
         [Fact]
         public void UpdateAeAfDisablesTheCommandsWhileTheCameraRefocuses()
         {
-            var presenter = (MainFormPresenterBase)this.program.Container.Resolve<IMainFormPresenter>();
+            var presenter = this.program.Presenter;
             this.program.WaitFor(() => this.program.Ui(() => presenter.IsUpdateAeAfEnabled));
             this.program.Form.BeginInvoke(new Action(presenter.UpdateAeAf));
             this.program.WaitFor(() => !presenter.IsUpdateAeAfEnabled && !presenter.IsCaptureToFileEnabled);

@@ -182,6 +182,10 @@ namespace Mars.Tests.Ps
         {
             Assert.EndsWith(TxtRes.DemoMode, this.program.Ui(() => this.program.Form.Text));
             Assert.True(this.program.Ui(() => this.program.Form.MainMenu.Items.Count) > 4);
+
+            // the Help square lies left of the separator beside it, so a click anywhere on it opens Help
+            var help = this.program.Ui(() => this.program.Form.MainMenu.Items.Cast<ToolStripItem>().Where(x => x.Alignment == ToolStripItemAlignment.Right).Select(x => x.Bounds).ToList());
+            Assert.True(help[2].Right <= help[1].Left);
             Assert.True(this.program.Ui(() => this.program.Form.RightPanel.Controls[0].Controls.Count) > 4);
             Assert.True(this.program.Controller.IsCameraConnected);
             Assert.NotNull(this.program.LiveView.Image);

@@ -1233,6 +1233,7 @@ namespace Mars.inPhoto.Core.UI
 			AddTimerCommands();
 			AddTlcCommands();
 			mainForm.MainMenu.Items.AddRange(menuItems.Select(x => x.GetToolStripItem()).ToArray());
+			mainForm.MainMenu.PerformLayout();
 		}
 
 		protected virtual void CreateMainMenuItems()

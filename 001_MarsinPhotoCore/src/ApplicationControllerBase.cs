@@ -71,8 +71,9 @@ namespace Mars.inPhoto.Core
         protected void OnCameraConnected(string name)
         {
             Log.InfoFormat("Camera '{0}' connected", name);
-            this.waitingFirstFrame = true;
+            // raised before the flag is set, so PreviewStarted (the frame thread's) never comes first
             this.cameraConnected.OnNext(true);
+            this.waitingFirstFrame = true;
         }
 
         protected void OnCameraDisconnected()

@@ -3,7 +3,9 @@ namespace Mars.Tests.Core
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
+    using System.Drawing;
     using System.IO;
+    using System.Reactive.Concurrency;
     using System.Threading;
     using System.Windows.Forms;
 
@@ -99,6 +101,24 @@ namespace Mars.Tests.Core
             Assert.InRange(watch.ElapsedMilliseconds, 1900, 5000);
             Assert.Equal(new[] { "show", "Timer 2 seconds from 2", "Timer 1 seconds from 2", "close" }, this.calls);
             Assert.Equal(2, timer.Seconds);
+        }
+    }
+
+    public class CoreServicesBusyIndicatorTests
+    {
+        [Fact]
+        public void ASecondShowBeforeCloseLeavesNoIndicatorAndNoResizeHandlerBehind()
+        {
+            using (var parent = new Panel { Size = new Size(400, 300) })
+            {
+                var indicator = new BusyIndicatorService(ImmediateScheduler.Instance);
+                indicator.SetParent(parent);
+                indicator.Show("Initializing camera...");
+                indicator.Show("Capturing...");
+                indicator.Close();
+                Assert.Empty(parent.Controls);
+                parent.Width = 500;
+            }
         }
     }
 

@@ -87,6 +87,14 @@ namespace Mars.Tests.Ps
             get { return (MainFormPresenterBase)this.Container.Resolve<IMainFormPresenter>(); }
         }
 
+        /// <summary>
+        /// The current camera as the UI thread sees it: a camera switch runs there, so it is not seen half done.
+        /// </summary>
+        public string CameraId
+        {
+            get { return this.Ui(() => this.Controller.CurrentCameraID); }
+        }
+
         public LiveViewSurface LiveView
         {
             get { return this.Ui(() => this.Form.MainPanel.Controls.OfType<LiveViewSurface>().First()); }
@@ -212,7 +220,7 @@ namespace Mars.Tests.Ps
         [Fact]
         public void CameraSettingsChangeReachesTheCameraAndIsKept()
         {
-            var device = SimulatedCamera.Attached.First(x => x.Id == this.program.Controller.CurrentCameraID);
+            var device = SimulatedCamera.Attached.First(x => x.Id == this.program.CameraId);
             var before = PsSettings.Default.CPISOSpeed;
             this.program.Click(CoreResources.Main_MenuCameraSettings);
             try
@@ -328,44 +336,34 @@ namespace Mars.Tests.Ps
         [Fact]
         public void NextCameraSwitchesToTheOtherCamera()
         {
-            var first = this.program.Controller.CurrentCameraID;
+            var first = this.program.CameraId;
             this.program.Click(CoreResources.NextCamera);
-            this.program.WaitFor(() => this.program.Controller.CurrentCameraID != null && this.program.Controller.CurrentCameraID != first);
-            Assert.True(SimulatedCamera.Attached.Single(x => x.Id == this.program.Controller.CurrentCameraID).IsStreaming);
+            this.program.WaitFor(() => this.program.CameraId != null && this.program.CameraId != first);
+            Assert.True(SimulatedCamera.Attached.Single(x => x.Id == this.program.CameraId).IsStreaming);
             Assert.False(SimulatedCamera.Attached.Single(x => x.Id == first).IsStreaming);
 
             this.program.Click(CoreResources.NextCamera);
-            this.program.WaitFor(() => this.program.Controller.CurrentCameraID == first);
+            this.program.WaitFor(() => this.program.CameraId == first);
         }
 
         [Fact]
         public void UnpluggingTheCurrentCameraReconnectsToTheOneLeft()
         {
-            if (this.program.Controller.CurrentCameraID != "SIM2")
+            if (this.program.CameraId != "SIM2")
             {
                 this.program.Click(CoreResources.NextCamera);
-                this.program.WaitFor(() => this.program.Controller.CurrentCameraID == "SIM2");
+                this.program.WaitFor(() => this.program.CameraId == "SIM2");
             }
 
             Environment.SetEnvironmentVariable("MARS_CAMERA_COUNT", "1");
             try
             {
-                this.program.WaitFor(() => this.program.Controller.CurrentCameraID == "SIM1");
+                this.program.WaitFor(() => this.program.CameraId == "SIM1");
             }
             finally
             {
                 Environment.SetEnvironmentVariable("MARS_CAMERA_COUNT", "2");
             }
-        }
-    }
-
-    public class PsProgramTwainTests : IClassFixture<PsProgramFixture>
-    {
-        private readonly PsProgramFixture program;
-
-        public PsProgramTwainTests(PsProgramFixture program)
-        {
-            this.program = program;
         }
 
         [Fact]
@@ -376,10 +374,10 @@ namespace Mars.Tests.Ps
             File.Delete(TwainMessenger.ImageFile);
             using (var ready = new Semaphore(0, 1, AppInfo.ProductName + ".ImageReady"))
             {
+                Func<bool> enabled = () => this.program.Ui(() => presenter.IsCaptureToTwainEnabled);
                 presenter.OnTwainStart();
                 try
                 {
-                    Func<bool> enabled = () => this.program.Ui(() => presenter.IsCaptureToTwainEnabled);
                     this.program.WaitFor(enabled);
                     this.program.Click(CoreResources.Main_CaptureToTwain);
                     Assert.True(ready.WaitOne(30000));
@@ -389,6 +387,7 @@ namespace Mars.Tests.Ps
                 finally
                 {
                     presenter.OnTwainEnd();
+                    this.program.WaitFor(() => !enabled());
                 }
             }
         }

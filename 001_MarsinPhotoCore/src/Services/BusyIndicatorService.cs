@@ -40,6 +40,13 @@ namespace Mars.inPhoto.Core.Services
             this.scheduler.Schedule(
                 () =>
                     {
+                        // One indicator at a time: a second Show before Close takes the new message.
+                        if (this.form != null)
+                        {
+                            this.form.Text = message;
+                            return;
+                        }
+
                         this.form = new ProgressForm
                                         {
                                             Parent = this.parent,

@@ -949,7 +949,8 @@ namespace Mars.inPhoto.Core.UI
 		private void OnNextPreviewFrame(Bitmap frame)
 		{
 			liveViewSurface.Image = frame;
-			if (shouldCapture)
+			// the request waits for a frame that can be captured (not while capturing or connecting)
+			if (shouldCapture && (IsTwainMode ? IsCaptureToTwainEnabled : IsCaptureToFileEnabled))
 			{
 				shouldCapture = false;
 				CaptureInCurrentMode();

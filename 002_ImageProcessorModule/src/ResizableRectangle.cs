@@ -129,7 +129,7 @@ namespace ImageProcessorModule
         private void Draw(Graphics g)
         {
             if (!enabled) return;
-            g.DrawRectangle(new Pen(Color.Yellow), rect);
+            g.DrawRectangle(Pens.Yellow, rect);
             // Move and None map to an empty rectangle at the origin, so only the eight edge
             // handles get a real size.
             foreach (PosSizableRect iPos in Enum.GetValues(typeof(PosSizableRect)))

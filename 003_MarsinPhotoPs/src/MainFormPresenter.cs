@@ -8,11 +8,10 @@ namespace Mars.inPhoto.Ps
     public class MainFormPresenter : MainFormPresenterBase
     {
         /// <summary>
-        /// The base enables every command this program has; the settings commands stay off while locked.
+        /// The base enables every command this program has.
         /// </summary>
         protected override void UpdateInterfaceInternal(bool enable, bool allowCameraOperations)
         {
-            miOptions.Enabled = miProcessingSettings.Enabled = btnProcessingSettings.Enabled = enable && !AuthService.LockedMode;
         }
 
         protected override void CameraConnected(bool connected)

@@ -109,15 +109,23 @@ namespace Mars.Tests.Ps
         {
             this.Ui(() =>
             {
-                var items = this.Form.MainMenu.Items.OfType<ToolStripMenuItem>().ToList();
-                for (int i = 0; i < items.Count; i++)
-                {
-                    items.AddRange(items[i].DropDownItems.OfType<ToolStripMenuItem>());
-                }
-
-                items.First(x => x.Text == text).PerformClick();
+                this.Item(text).PerformClick();
                 return 0;
             });
+        }
+
+        /// <summary>
+        /// The main menu's item with this text, at any depth; on the UI thread.
+        /// </summary>
+        public ToolStripMenuItem Item(string text)
+        {
+            var items = this.Form.MainMenu.Items.OfType<ToolStripMenuItem>().ToList();
+            for (int i = 0; i < items.Count; i++)
+            {
+                items.AddRange(items[i].DropDownItems.OfType<ToolStripMenuItem>());
+            }
+
+            return items.First(x => x.Text == text);
         }
 
         public static Func<Color, bool> Is(Color colour)
@@ -331,6 +339,24 @@ namespace Mars.Tests.Ps
             this.program.Form.BeginInvoke(new Action(presenter.UpdateAeAf));
             this.program.WaitFor(() => !presenter.IsUpdateAeAfEnabled && !presenter.IsCaptureToFileEnabled);
             this.program.WaitFor(() => this.program.Ui(() => presenter.IsUpdateAeAfEnabled && presenter.IsCaptureToFileEnabled));
+        }
+
+        [Fact]
+        public void LockingSettingsTurnsOffTheSettingsCommandsUntilUnlocked()
+        {
+            Func<bool> settingsEnabled = () => this.program.Ui(() =>
+                this.program.Item(CoreResources.Main_MenuOptions).Enabled && this.program.Item(CoreResources.Main_MenuProcessingSettings).Enabled);
+            this.program.Click(CoreResources.Main_BlockParameters);
+            try
+            {
+                Assert.False(settingsEnabled());
+            }
+            finally
+            {
+                this.program.Click(CoreResources.Main_UnblockParameters);
+            }
+
+            Assert.True(settingsEnabled());
         }
 
         [Fact]

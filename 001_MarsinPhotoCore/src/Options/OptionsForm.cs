@@ -101,6 +101,8 @@ namespace Mars.inPhoto.Core.Options
 			{
 				MessageBox.Show(this, JoinStrings(notices), AppInfo.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 			}
+
+			DialogResult = DialogResult.OK;
 		}
 
 		private static string JoinStrings(IEnumerable<string> strings)
@@ -164,7 +166,6 @@ namespace Mars.inPhoto.Core.Options
 			btnCancel.UseVisualStyleBackColor = true;
 
 			resources.ApplyResources(btnOK, "btnOK");
-			btnOK.DialogResult = DialogResult.OK;
 			btnOK.Name = "btnOK";
 			btnOK.UseVisualStyleBackColor = true;
 			btnOK.Click += btnOK_Click;

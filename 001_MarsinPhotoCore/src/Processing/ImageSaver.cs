@@ -110,7 +110,7 @@ namespace Mars.inPhoto.Core.Processing
 
                 if (!yes)
                 {
-                    // The temp file is released here only on cancel.
+                    // On cancel the temp file is released here; after a move, below it.
                     tempImage.Dispose();
                     return;
                 }
@@ -131,6 +131,10 @@ namespace Mars.inPhoto.Core.Processing
             catch (ArgumentOutOfRangeException)
             {
                 this.messaging.Error(Resources.ImageSizeLimitTooLow);
+            }
+            finally
+            {
+                tempImage.Dispose();
             }
         }
 

@@ -570,7 +570,7 @@ namespace Mars.inPhoto.Core.UI
 		{
 			try
 			{
-				cameraSettingsUIstate.Dispose();
+				cameraSettingsUIstate?.Dispose();
 				ApplicationController.Stop();
 			}
 			catch
@@ -871,10 +871,10 @@ namespace Mars.inPhoto.Core.UI
 
 			btnCameraSettings.Enabled = miCameraSettings.Enabled = isEnabled;
 			btnSelectProfile.Enabled = enable;
-			btnProcessingSettings.Enabled = miProcessingSettings.Enabled = enable;
+			btnProcessingSettings.Enabled = miProcessingSettings.Enabled = enable && !AuthService.LockedMode;
 
 			miSelectCamera.Enabled = enable;
-			miOptions.Enabled = enable;
+			miOptions.Enabled = enable && !AuthService.LockedMode;
 
 			miWindowMode.Enabled = miCompactMode.Enabled = enable;
 

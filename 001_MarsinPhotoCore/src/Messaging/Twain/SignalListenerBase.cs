@@ -29,9 +29,10 @@ namespace Mars.inPhoto.Core.Messaging.Twain
 
         public bool SendSignal(string semaphoreName)
         {
+            Semaphore semaphore = null;
             try
             {
-            	Semaphore semaphore = Semaphore.OpenExisting(semaphoreName);
+            	semaphore = Semaphore.OpenExisting(semaphoreName);
 				semaphore.Release();
             	semaphore.Close();
             	Log.DebugFormat("'{0}' signal have been sent", semaphoreName);
@@ -43,6 +44,7 @@ namespace Mars.inPhoto.Core.Messaging.Twain
             }
             catch (SemaphoreFullException)
             {
+                semaphore.Close();
                 return true;
             }            
         }

@@ -82,7 +82,7 @@ namespace Mars.inPhoto.Core.Processing
 
                 // Writes the chosen path back into the captured fullFileName, so the code after
                 // the dialog uses the user's choice.
-                Func<bool> func =
+                Func<bool> showSaveDialog =
                     () =>
                     {
                         using (var saveFileDialog = new SaveFileDialog())
@@ -106,9 +106,9 @@ namespace Mars.inPhoto.Core.Processing
                     };
 
                 // First() blocks until the dialog on the UI scheduler returns its result.
-                var yes = Observable.Start(func, this.uiScheduler).First();
+                var confirmed = Observable.Start(showSaveDialog, this.uiScheduler).First();
 
-                if (!yes)
+                if (!confirmed)
                 {
                     // On cancel the temp file is released here; after a move, below it.
                     tempImage.Dispose();
@@ -246,7 +246,7 @@ namespace Mars.inPhoto.Core.Processing
                 }
             }
 
-            public void Move(String fileName)
+            public void Move(string fileName)
             {
                 if (this.error != null)
                 {

@@ -11,11 +11,11 @@ namespace Mars.inPhoto.Core.Processors
         /// Color.GetBrightness returns 0..1, so the 0..255 settings are scaled, e.g. 51 gives 0.2.
         /// Read once at type init, so later setting changes are not picked up.
         /// </summary>
-        private static readonly float minLightness = Settings.Default.ZebraMinLightness / 255f;
+        private static readonly float minLightness = Settings.Default.ZebraMinLightness / MaxLightnessValue;
 
         private static readonly Color underExpositionColor = Settings.Default.ZebraUnderExpositionColor;
 
-        private static readonly float maxLightness = Settings.Default.ZebraMaxLightness / 255f;
+        private static readonly float maxLightness = Settings.Default.ZebraMaxLightness / MaxLightnessValue;
 
         private static readonly Color overExpositionColor = Settings.Default.ZebraOverExpositionColor;
 

@@ -16,7 +16,7 @@ namespace Mars.inPhoto.Core.Processors
 
         private static readonly Pen redPen = new Pen(Brushes.Red, CropPenWidth);
 
-        private static readonly Rectangle by20Rect = new Rectangle(20, 20, 4, 4);
+        private static readonly Rectangle noFaceMarkerRect = new Rectangle(20, 20, 4, 4);
 
         private static readonly Point zeroPoint = new Point(0, 0);
 
@@ -24,28 +24,28 @@ namespace Mars.inPhoto.Core.Processors
         /// A null result draws nothing. A missed face draws a small yellow marker. A found face
         /// keeps the crop in color over a grayscale frame.
         /// </summary>
-        public static void DrawFace(Bitmap image, FaceDetectionResult rects)
+        public static void DrawFace(Bitmap image, FaceDetectionResult result)
         {
             if (image == null)
             {
                 throw new ArgumentNullException("image");
             }
 
-            if (rects == null)
+            if (result == null)
             {
                 return;
             }
 
             using (var g = Graphics.FromImage(image))
             {
-                if (!rects.IsFaceDetected)
+                if (!result.IsFaceDetected)
                 {
                     g.DrawImage(image, zeroPoint);
-                    g.DrawRectangle(yellowPen, by20Rect);
+                    g.DrawRectangle(yellowPen, noFaceMarkerRect);
                 }
                 else
                 {
-                    var r = rects.Crop;
+                    var r = result.Crop;
 
                     // Grown by the pen width on each side, so the outline sits outside the crop.
                     // E.g. crop (100,50,200,300) gives (98,48,204,304).
@@ -54,7 +54,7 @@ namespace Mars.inPhoto.Core.Processors
                     // The crop is copied before the gray pass so its colors can be put back.
                     using (var clone = image.Clone(r, image.PixelFormat))
                     {
-                        using (var grayImage = new Image<Gray, Byte>(image))
+                        using (var grayImage = new Image<Gray, byte>(image))
                         {
                             g.DrawImage(grayImage.Bitmap, zeroPoint);
                         }
@@ -64,10 +64,10 @@ namespace Mars.inPhoto.Core.Processors
 
                     g.DrawImage(image, border, border, GraphicsUnit.Pixel);
 
-                    g.DrawRectangle(yellowPen, rects.Face);
+                    g.DrawRectangle(yellowPen, result.Face);
 
                     // Red when the face does not fit the crop, green otherwise.
-                    g.DrawRectangle(rects.NotFit ? redPen : greenPen, border);
+                    g.DrawRectangle(result.NotFit ? redPen : greenPen, border);
                 }
             }
         }

@@ -93,20 +93,20 @@ namespace Mars.inPhoto.Core.Processors
         /// </summary>
         private void RotateImage(RotationDirection direction)
         {
-            var prevRotation = Rotation.None;
+            var newRotation = Rotation.None;
             switch (direction)
             {
                 case RotationDirection.Left:
-                    prevRotation = (Rotation)(((int)this.rotation - 1 + RotationsCount) % RotationsCount);
+                    newRotation = (Rotation)(((int)this.rotation - 1 + RotationsCount) % RotationsCount);
                     break;
                 case RotationDirection.Right:
-                    prevRotation = (Rotation)(((int)this.rotation + 1) % RotationsCount);
+                    newRotation = (Rotation)(((int)this.rotation + 1) % RotationsCount);
                     break;
             }
 
             lock (this.SyncRoot)
             {
-                this.rotation = prevRotation;
+                this.rotation = newRotation;
             }
         }
     }

@@ -9,7 +9,7 @@ namespace Mars.inPhoto.Core.Messaging.Twain
 {
 	public abstract class SignalListenerBase
 	{
-		volatile bool appIsRunning;
+		volatile bool isListening;
 		readonly string threadName;
 
 		[DebuggerDisplay("Signal: {Name}")]
@@ -95,7 +95,7 @@ namespace Mars.inPhoto.Core.Messaging.Twain
 				return;
 
 			Log.InfoFormat("Signals listener '{0}' started", threadName);
-			while (appIsRunning)
+			while (isListening)
 			{
 				var activatedSignals = signals
 					.Where(x => x.Semaphore.WaitOne(100, false))
@@ -117,7 +117,7 @@ namespace Mars.inPhoto.Core.Messaging.Twain
         {
         	if (!CreateSemaphores()) return;
 
-        	appIsRunning = true;
+        	isListening = true;
             var th = new Thread(SignalListenerProcess)
                      	{
                      		Name = threadName,
@@ -129,7 +129,7 @@ namespace Mars.inPhoto.Core.Messaging.Twain
 
         public void Stop()
         {
-            appIsRunning = false;
+            isListening = false;
         }
 	}
 }

@@ -36,7 +36,7 @@ namespace Mars.inPhoto.Ps
 
         readonly Subject<Unit> cameraPropertyChanged = new Subject<Unit>();
 
-        public ICameraErrorHanlder CameraErrorHandler { get; set; }
+        public ICameraErrorHandler CameraErrorHandler { get; set; }
 
         public IObservable<Unit> CameraPropertyChanged { get { return cameraPropertyChanged; } }
 
@@ -82,7 +82,7 @@ namespace Mars.inPhoto.Ps
         {
             camera.ControlRecPause = Settings.Default.ControlRecPause;
             camera.EnableCameraChangeNotification(false);
-            using (new Common.Tools.Disposable(() => camera.EnableCameraChangeNotification(true)))
+            using (new Disposable(() => camera.EnableCameraChangeNotification(true)))
             {
                 if (Settings.Default.CPISOSpeed != "")
                     camera.SetParam(ParametersData.ParametersId.ISOSpeed_id, Settings.Default.CPISOSpeed);
@@ -210,7 +210,7 @@ namespace Mars.inPhoto.Ps
                 camera.Dispose();
         }
 
-        void CameraDisposed(object sender, EventArgs<Camera.CameraError> e)
+        void CameraDisposed(object sender, EventArgs<CameraError> e)
         {
             UnsubscribeFromCameraEvents();
 
@@ -262,9 +262,9 @@ namespace Mars.inPhoto.Ps
             worker.NextFrame += WorkerNextFrame;
         }
 
-        void WorkerNextFrame(Bitmap previewframe)
+        void WorkerNextFrame(Bitmap previewFrame)
         {
-            OnNextPreviewFrame((Bitmap)previewframe.Clone());
+            OnNextPreviewFrame((Bitmap)previewFrame.Clone());
         }
 
         public override void Stop()
@@ -371,7 +371,7 @@ namespace Mars.inPhoto.Ps
             }
         }
 
-        public Camera.ParametersData.BatteryLevel BatteryLevel { get { return camera.ParametersData.BatteryLevel_Gui; } }
+        public ParametersData.BatteryLevel BatteryLevel { get { return camera.ParametersData.BatteryLevel_Gui; } }
 
 
         void ProfileChanged(object sender, EventArgs args)
@@ -383,9 +383,9 @@ namespace Mars.inPhoto.Ps
 
         public override void SetDetectorOptions()
         {
-            var s = inPhoto.Core.Properties.Settings.Default; // alias
-            faceDetector.FaceTrackingSpeed = s.FaceTrackingSpeed;
-            faceDetector.IsEnabled = s.EnableFaceDetection && s.EnableFaceTracking && s.EnableImageProcessing;
+            var coreSettings = inPhoto.Core.Properties.Settings.Default;
+            faceDetector.FaceTrackingSpeed = coreSettings.FaceTrackingSpeed;
+            faceDetector.IsEnabled = coreSettings.EnableFaceDetection && coreSettings.EnableFaceTracking && coreSettings.EnableImageProcessing;
         }
 
         public override void EnableExposureControl(bool enable)

@@ -3,7 +3,7 @@ using Mars.Common;
 
 namespace Mars.inPhoto.Ps.Camera
 {
-    public interface ICameraErrorHanlder : IService
+    public interface ICameraErrorHandler : IService
     {
         void HandleError(CameraError error, Func<bool> isManualExpositionSupported);
 
@@ -16,7 +16,7 @@ namespace Mars.inPhoto.Ps.Camera
     }
 
     [ServiceMeta(Shared = true)]
-    public class CameraErrorHandler : ICameraErrorHanlder
+    public class CameraErrorHandler : ICameraErrorHandler
     {
         public bool NeedsReconnect { get; private set; }
 

@@ -38,13 +38,13 @@ namespace Mars.inPhoto.Ps.Camera
             if (form == null)
             {
                 form = new CameraSettingsForm(controller);
-                var camera = controller.CurrentCameraID;
+                var cameraId = controller.CurrentCameraID;
                 form.FormClosed += (s, e) =>
                 {
                     form = null;
                     // closed along with the main window, or by Close() because another camera is connected:
                     // the choice is not recorded, and it opens again on the next start or with the new camera
-                    if (e.CloseReason != CloseReason.FormOwnerClosing && (!controller.IsCameraConnected || controller.CurrentCameraID == camera))
+                    if (e.CloseReason != CloseReason.FormOwnerClosing && (!controller.IsCameraConnected || controller.CurrentCameraID == cameraId))
                         formVisible.OnNext(false);
                 };
                 form.SetLocked(locked);

@@ -119,7 +119,7 @@ namespace Mars.inPhoto.Ps.Camera
 
         ParametersData.BatteryLevel GetBatteryLevel()
         {
-            return (ParametersData.BatteryLevel)Math.Min(3, (device.BatteryPercent + 32) / 33);
+            return (ParametersData.BatteryLevel)Math.Min((int)ParametersData.BatteryLevel.Full, (device.BatteryPercent + 32) / 33);
         }
 
         public override void UpdateAeAf()

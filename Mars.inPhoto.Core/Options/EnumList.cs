@@ -33,14 +33,14 @@ namespace Mars.inPhoto.Core.Options
 	{
 		public static IList<EnumItem<T>> GetEnumItemList( ResourceManager rm ) // rm - опциональный параметр 
 		{
-			IList<EnumItem<T>> retIList = new List<EnumItem<T>>();
+			IList<EnumItem<T>> items = new List<EnumItem<T>>();
 			foreach ( T itemEnum in Enum.GetValues( typeof( T ) ) )
 			{
-				var msg = GetEnumParameterDescription( itemEnum, rm );
-				var item = new EnumItem<T>(itemEnum, msg);
-				retIList.Add( item );
+				var description = GetEnumParameterDescription( itemEnum, rm );
+				var item = new EnumItem<T>(itemEnum, description);
+				items.Add( item );
 			}
-			return retIList;
+			return items;
 		}
 
 		private static string GetEnumParameterDescription(T enumItem, ResourceManager rm)

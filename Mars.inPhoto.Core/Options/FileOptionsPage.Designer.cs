@@ -79,21 +79,21 @@ namespace Mars.inPhoto.Core.Options
 			resources.ApplyResources(this.cbSeparateDay, "cbSeparateDay");
 			this.cbSeparateDay.Name = "cbSeparateDay";
 			this.cbSeparateDay.UseVisualStyleBackColor = true;
-			this.cbSeparateDay.CheckedChanged += new System.EventHandler(this.cbDataRelatedCheckedChanged);
+			this.cbSeparateDay.CheckedChanged += new System.EventHandler(this.cbDateRelatedCheckedChanged);
 			// 
 			// cbSeparateMonth
 			// 
 			resources.ApplyResources(this.cbSeparateMonth, "cbSeparateMonth");
 			this.cbSeparateMonth.Name = "cbSeparateMonth";
 			this.cbSeparateMonth.UseVisualStyleBackColor = true;
-			this.cbSeparateMonth.CheckedChanged += new System.EventHandler(this.cbDataRelatedCheckedChanged);
+			this.cbSeparateMonth.CheckedChanged += new System.EventHandler(this.cbDateRelatedCheckedChanged);
 			// 
 			// cbSeparateYear
 			// 
 			resources.ApplyResources(this.cbSeparateYear, "cbSeparateYear");
 			this.cbSeparateYear.Name = "cbSeparateYear";
 			this.cbSeparateYear.UseVisualStyleBackColor = true;
-			this.cbSeparateYear.CheckedChanged += new System.EventHandler(this.cbDataRelatedCheckedChanged);
+			this.cbSeparateYear.CheckedChanged += new System.EventHandler(this.cbDateRelatedCheckedChanged);
 			// 
 			// cbFlatternDate
 			// 

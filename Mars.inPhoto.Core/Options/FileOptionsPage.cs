@@ -80,15 +80,15 @@ namespace Mars.inPhoto.Core.Options
 			GenerateImageName(sender, e);
 		}
 
-		private void cbDataRelatedCheckedChanged(object sender, EventArgs e)
+		private void cbDateRelatedCheckedChanged(object sender, EventArgs e)
 		{
-			var dataOptions = new[]
+			var dateOptions = new[]
 			                  {
 			                  	cbSeparateYear.Checked,
 			                  	cbSeparateMonth.Checked,
 			                  	cbSeparateDay.Checked
 			                  };
-			cbFlatternDate.Enabled = dataOptions.Count(x => x) > 1;
+			cbFlatternDate.Enabled = dateOptions.Count(x => x) > 1;
 			GenerateImageName(sender, e);
 		}
 
@@ -119,20 +119,20 @@ namespace Mars.inPhoto.Core.Options
 
 				var imageName = FileNameGenerator.GetCurrentName(ImageFormat.Jpeg, parameters);
 
-				var tmp = txtDirectory.Text + '\\';
-				if (tmp.Length + imageName.Length > 45)
+				var directory = txtDirectory.Text + '\\';
+				if (directory.Length + imageName.Length > 45)
 				{
 					// с учётом разделителей
-					int deleteLen = tmp.Length + imageName.Length - 45;
-					int deleteStart = Math.Max((tmp.Length - deleteLen) / 2, 3);
-					int deleteEnd = deleteStart == 3 ? tmp.Length : ((tmp.Length + deleteLen) / 2);
-					var userVisibleFilename = tmp.Substring(0, deleteStart);
+					int deleteLen = directory.Length + imageName.Length - 45;
+					int deleteStart = Math.Max((directory.Length - deleteLen) / 2, 3);
+					int deleteEnd = deleteStart == 3 ? directory.Length : ((directory.Length + deleteLen) / 2);
+					var userVisibleFilename = directory.Substring(0, deleteStart);
 					userVisibleFilename += "..";
-					userVisibleFilename += tmp.Substring(deleteEnd);
+					userVisibleFilename += directory.Substring(deleteEnd);
 					txtNextImage.Text = userVisibleFilename + imageName;
 				}
 				else
-					txtNextImage.Text = tmp + imageName;
+					txtNextImage.Text = directory + imageName;
 			}
 			finally
 			{
@@ -208,17 +208,17 @@ namespace Mars.inPhoto.Core.Options
 				txtDirectory.Text = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
 			}
 
-			cbDataRelatedCheckedChanged(null, EventArgs.Empty);
+			cbDateRelatedCheckedChanged(null, EventArgs.Empty);
 
 			cbOverwrite.Checked = Settings.Default.OverwriteExistingImage;
 			cbUseCounter.Checked = Settings.Default.UseImageCounter;
 			FillComboQuality();
 			cbQuality.SelectedIndex = GetSelectedQuality();
 			udSizeLimit.Enabled = cbSizeLimit.Checked = Settings.Default.LimitImageSize;
-			udSizeLimit.Value = (decimal)Settings.Default.ImageSizeLimit;
+			udSizeLimit.Value = Settings.Default.ImageSizeLimit;
 
 			udResolution.Enabled = cbSetResolution.Checked = Settings.Default.SetImageResolution;
-			udResolution.Value = (decimal)(Settings.Default.ImageResolution > 1 ? Settings.Default.ImageResolution : 300);
+			udResolution.Value = Settings.Default.ImageResolution > 1 ? Settings.Default.ImageResolution : 300;
 		}
 
 		private void FillComboQuality()
@@ -281,7 +281,7 @@ namespace Mars.inPhoto.Core.Options
 			cbSeparateDay.Checked = false;
 			cbSeparateMonth.Checked = false;
 			cbSeparateYear.Checked = false;
-			cbDataRelatedCheckedChanged(null, EventArgs.Empty);
+			cbDateRelatedCheckedChanged(null, EventArgs.Empty);
 			cbOverwrite.Checked = false;
 			cbUseCounter.Checked = true;
 			cbQuality.SelectedIndex = 0;

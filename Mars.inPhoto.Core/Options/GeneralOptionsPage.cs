@@ -55,8 +55,8 @@ namespace Mars.inPhoto.Core.Options
             var idx = -1;
             for (var i = 0; i < this.cbUpdatesPeriod.Items.Count; i++)
             {
-                var objItem = this.cbUpdatesPeriod.Items[i] as EnumItem<UpdatePeriod>;
-                if (objItem != null && objItem.EnumParameter == Common.Properties.Settings.Default.UpdatePeriod)
+                var item = this.cbUpdatesPeriod.Items[i] as EnumItem<UpdatePeriod>;
+                if (item != null && item.EnumParameter == Common.Properties.Settings.Default.UpdatePeriod)
                 {
                     idx = i;
                     break;
@@ -85,14 +85,14 @@ namespace Mars.inPhoto.Core.Options
                 return;
             }
 
-            var objItem = this.cbUpdatesPeriod.Items[this.cbUpdatesPeriod.SelectedIndex] as EnumItem<UpdatePeriod>;
+            var item = this.cbUpdatesPeriod.Items[this.cbUpdatesPeriod.SelectedIndex] as EnumItem<UpdatePeriod>;
 
-            if (objItem == null)
+            if (item == null)
             {
                 return;
             }
 
-            Common.Properties.Settings.Default.UpdatePeriod = objItem.EnumParameter;
+            Common.Properties.Settings.Default.UpdatePeriod = item.EnumParameter;
         }
 
         public void Reset()

@@ -43,8 +43,8 @@ namespace Mars.inPhoto.Core.Options
 
         public void SaveToSettings()
         {
-            Languages.Language lng = (Languages.Language)listLanguages.SelectedItem;
-            Settings.Default.Language = lng.Id;
+            Languages.Language language = (Languages.Language)listLanguages.SelectedItem;
+            Settings.Default.Language = language.Id;
         }
 
         public void Reset()
@@ -63,8 +63,8 @@ namespace Mars.inPhoto.Core.Options
         {
             get
             {
-                Languages.Language lng = (Languages.Language)listLanguages.SelectedItem;
-                return (lng.Id != Settings.Default.Language) ? Resources.Options_LanguageSelected : String.Empty;
+                Languages.Language language = (Languages.Language)listLanguages.SelectedItem;
+                return (language.Id != Settings.Default.Language) ? Resources.Options_LanguageSelected : String.Empty;
             }
         }
 

@@ -119,8 +119,7 @@ namespace Mars.inPhoto.Core.Options
 
 		internal void UpdateErrors()
 		{
-			var isOk = pages.Select(x => x.ErrorText).All(string.IsNullOrEmpty);
-			btnOK.Enabled = isOk;
+			btnOK.Enabled = pages.Select(x => x.ErrorText).All(string.IsNullOrEmpty);
 		}
 
 		protected override void Dispose(bool disposing)

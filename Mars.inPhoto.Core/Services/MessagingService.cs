@@ -68,22 +68,22 @@ namespace Mars.inPhoto.Core.Services
         {
             // Out and ref parameters cannot be captured by a lambda, so a local carries the value
             // and is copied back after the dialog.
-            string input2 = null;
-            var f = new Func<bool>(() => Controls.InputDialog.ShowDialog(title, description, out input2));
+            string enteredText = null;
+            Func<bool> f = () => Controls.InputDialog.ShowDialog(title, description, out enteredText);
             bool result = this.Start(f).First();
 
-            input = input2;
+            input = enteredText;
             return result;
         }
 
         public bool NumberInputDialog(string title, string description, int minValue, int maxValue, ref int value)
         {
             // Seeded with the caller's value, which is passed into the dialog.
-            int value2 = value;
-            var f = new Func<bool>(() => Controls.NumberInputDialog.ShowDialog(title, description, minValue, maxValue, ref value2));
+            int enteredValue = value;
+            Func<bool> f = () => Controls.NumberInputDialog.ShowDialog(title, description, minValue, maxValue, ref enteredValue);
             bool result = this.Start(f).First();
 
-            value = value2;
+            value = enteredValue;
             return result;
         }
     }

@@ -38,7 +38,7 @@ namespace Mars.inPhoto.Core.Services
             this.status = status;
             // Start shows the indicator, each tick posts e.g. "Timer 3 seconds from 10", and the
             // end closes the indicator. The tick text reads Seconds at each tick.
-            this.timer = new CountdownTimer(() => indicator.Show("Timer..."), tick => status.Update(string.Format("Timer {0} seconds from {1}", tick, this.Seconds)), () => indicator.Close());
+            this.timer = new CountdownTimer(() => indicator.Show("Timer..."), secondsLeft => status.Update(string.Format("Timer {0} seconds from {1}", secondsLeft, this.Seconds)), () => indicator.Close());
         }
 
         public void Start()

@@ -25,7 +25,7 @@ namespace Mars.inPhoto.Core.Tlc
 
         private readonly Timer timer = new Timer();
 
-        private IDisposable completed;
+        private IDisposable completedSubscription;
 
         private int taken;
 
@@ -47,7 +47,7 @@ namespace Mars.inPhoto.Core.Tlc
 
             this.startStop.Click += (s, e) =>
                 {
-                    if (this.completed == null)
+                    if (this.completedSubscription == null)
                     {
                         this.StartCapture();
                     }
@@ -67,7 +67,7 @@ namespace Mars.inPhoto.Core.Tlc
             this.interval.Enabled = this.count.Enabled = false;
             this.startStop.Text = Resources.Tlc_Stop;
             this.ShowProgress();
-            this.completed = this.commands.CaptureCompleted.Subscribe(_ => this.Completed());
+            this.completedSubscription = this.commands.CaptureCompleted.Subscribe(_ => this.Completed());
             this.timer.Interval = (int)this.interval.Value * 1000;
             this.timer.Start();
             this.Next();
@@ -76,10 +76,10 @@ namespace Mars.inPhoto.Core.Tlc
         private void StopCapture()
         {
             this.timer.Stop();
-            if (this.completed != null)
+            if (this.completedSubscription != null)
             {
-                this.completed.Dispose();
-                this.completed = null;
+                this.completedSubscription.Dispose();
+                this.completedSubscription = null;
             }
             this.interval.Enabled = this.count.Enabled = true;
             this.startStop.Text = Resources.Tlc_Start;

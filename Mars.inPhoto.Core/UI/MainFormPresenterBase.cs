@@ -350,7 +350,7 @@ namespace Mars.inPhoto.Core.UI
 
 		private string profileName;
 
-		private IDisposable cameraSettingsUIstate;
+		private IDisposable cameraSettingsVisibleSubscription;
 
 		private void InitControls()
 		{
@@ -499,7 +499,7 @@ namespace Mars.inPhoto.Core.UI
 
 			ConnectToCamera(false);
 
-			cameraSettingsUIstate = CameraSettingsUI.FormVisible.Subscribe(
+			cameraSettingsVisibleSubscription = CameraSettingsUI.FormVisible.Subscribe(
 				(bool visible) =>
 				{
 					miCameraSettings.Checked = visible;
@@ -570,7 +570,7 @@ namespace Mars.inPhoto.Core.UI
 		{
 			try
 			{
-				cameraSettingsUIstate?.Dispose();
+				cameraSettingsVisibleSubscription?.Dispose();
 				ApplicationController.Stop();
 			}
 			catch
@@ -794,24 +794,23 @@ namespace Mars.inPhoto.Core.UI
 			AuthService.ToggleLockedMode();
 		}
 
-		protected virtual void LockedModeChanged(bool value)
+		protected virtual void LockedModeChanged(bool locked)
 		{
-			mainForm.SetLocked(value);
+			mainForm.SetLocked(locked);
 
-			string text = value ? Resources.Main_UnblockParameters : Resources.Main_BlockParameters;
-			miAdminLockSettings.Text = text;
-			miAdminPassword.Enabled = !value;
-			miLockOnExit.Enabled = !value;
-			miNewProfile.Enabled = !value;
-			miUpdateProfile.Enabled = !value;
-			miProfileManager.Enabled = !value;
-			miOptions.Enabled = !value;
-			miProcessingSettings.Enabled = !value;
-			btnProcessingSettings.Enabled = !value;
+			miAdminLockSettings.Text = locked ? Resources.Main_UnblockParameters : Resources.Main_BlockParameters;
+			miAdminPassword.Enabled = !locked;
+			miLockOnExit.Enabled = !locked;
+			miNewProfile.Enabled = !locked;
+			miUpdateProfile.Enabled = !locked;
+			miProfileManager.Enabled = !locked;
+			miOptions.Enabled = !locked;
+			miProcessingSettings.Enabled = !locked;
+			btnProcessingSettings.Enabled = !locked;
 
 			UpdateInterface();
 
-			ImageProcessor.LockedMode = value;
+			ImageProcessor.LockedMode = locked;
 		}
 
 		private void ToggleBlockOnExit()
@@ -1073,7 +1072,7 @@ namespace Mars.inPhoto.Core.UI
 			isCapturing.OnNext(false);
 		}
 
-		public void SetOverlay(Mars.Common.Controls.DrawOverlay overlay)
+		public void SetOverlay(DrawOverlay overlay)
 		{
 			liveViewSurface.SetOverlay(overlay);
 		}
@@ -1087,11 +1086,11 @@ namespace Mars.inPhoto.Core.UI
 			menuCamera.Items.Add(
 				miPrevCamera = new MenuItemAdapter(
 					Resources.PreviousCamera, null, (s, e) => PrevCamera())
-				               	{ShortcutKeys = Keys.LButton | Keys.Space | Keys.Control});
+				               	{ShortcutKeys = Keys.Control | Keys.PageUp});
 			menuCamera.Items.Add(
 				miNextCamera = new MenuItemAdapter(
 					Resources.NextCamera, null, (s, e) => NextCamera())
-				               	{ShortcutKeys = Keys.RButton | Keys.Space | Keys.Control});
+				               	{ShortcutKeys = Keys.Control | Keys.PageDown});
 
 			menuCamera.Items.Add(
 				miNextCameraAuto = new MenuItemAdapter(Resources.NextCameraAuto, null, (s, e) => ToggleNextCameraAuto()));
@@ -1260,37 +1259,37 @@ namespace Mars.inPhoto.Core.UI
 			view.Items.Add(new MenuItemSeparator());
 			view.Items.Add(new MenuItemAdapter("10%", null,
 			                                   (s, e) => SetPreviewSize(10))
-			               	{ShortcutKeys = Keys.LButton | Keys.Space | Keys.ShiftKey | Keys.Alt});
+			               	{ShortcutKeys = Keys.D1 | Keys.Alt});
 			view.Items.Add(new MenuItemAdapter("25%", null,
 			                                   (s, e) => SetPreviewSize(25))
-			               	{ShortcutKeys = Keys.RButton | Keys.Space | Keys.ShiftKey | Keys.Alt});
+			               	{ShortcutKeys = Keys.D2 | Keys.Alt});
 			view.Items.Add(new MenuItemAdapter("33%", null,
 			                                   (s, e) => SetPreviewSize(33))
-			               	{ShortcutKeys = Keys.LButton | Keys.RButton | Keys.Space | Keys.ShiftKey | Keys.Alt});
+			               	{ShortcutKeys = Keys.D3 | Keys.Alt});
 			view.Items.Add(new MenuItemAdapter("50%", null,
 			                                   (s, e) => SetPreviewSize(50))
-			               	{ShortcutKeys = Keys.MButton | Keys.Space | Keys.ShiftKey | Keys.Alt});
+			               	{ShortcutKeys = Keys.D4 | Keys.Alt});
 			view.Items.Add(new MenuItemAdapter("75%", null,
 			                                   (s, e) => SetPreviewSize(75))
-			               	{ShortcutKeys = Keys.LButton | Keys.MButton | Keys.Space | Keys.ShiftKey | Keys.Alt});
+			               	{ShortcutKeys = Keys.D5 | Keys.Alt});
 			view.Items.Add(new MenuItemAdapter(Resources.Main_MenuActualSize, null,
 			                                   (s, e) => SetPreviewSize(100))
 			               	{ShortcutKeys = Keys.Multiply | Keys.Alt, ShortcutKeyDisplayString = "Alt+*"});
 			view.Items.Add(new MenuItemAdapter("150%", null,
 			                                   (s, e) => SetPreviewSize(150))
-			               	{ShortcutKeys = Keys.RButton | Keys.MButton | Keys.Space | Keys.ShiftKey | Keys.Alt});
+			               	{ShortcutKeys = Keys.D6 | Keys.Alt});
 			view.Items.Add(new MenuItemAdapter("200%", null,
 			                                   (s, e) => SetPreviewSize(200))
-			               	{ShortcutKeys = Keys.LButton | Keys.RButton | Keys.MButton | Keys.Space | Keys.ShiftKey | Keys.Alt});
+			               	{ShortcutKeys = Keys.D7 | Keys.Alt});
 			view.Items.Add(new MenuItemAdapter("250%", null,
 			                                   (s, e) => SetPreviewSize(250))
-			               	{ShortcutKeys = Keys.Back | Keys.Space | Keys.ShiftKey | Keys.Alt});
+			               	{ShortcutKeys = Keys.D8 | Keys.Alt});
 			view.Items.Add(new MenuItemAdapter("300%", null,
 			                                   (s, e) => SetPreviewSize(300))
-			               	{ShortcutKeys = Keys.LButton | Keys.Back | Keys.Space | Keys.ShiftKey | Keys.Alt});
+			               	{ShortcutKeys = Keys.D9 | Keys.Alt});
 			view.Items.Add(new MenuItemAdapter("400%", null,
 			                                   (s, e) => SetPreviewSize(400))
-			               	{ShortcutKeys = Keys.Space | Keys.ShiftKey | Keys.Alt});
+			               	{ShortcutKeys = Keys.D0 | Keys.Alt});
 
 			menuCamera = new MenuItemAdapter(Resources.Main_MenuCamera);
 
@@ -1374,12 +1373,12 @@ namespace Mars.inPhoto.Core.UI
 		{
 			mainForm.Icon = mainForm.TrayIcon.Icon = Icon;
 
-			string text = AppInfo.ProductName;
+			string title = AppInfo.ProductName;
 			if (ProtectionStatus.DemoMode)
 			{
-				text = text + " - " + TxtRes.DemoMode;
+				title = title + " - " + TxtRes.DemoMode;
 			}
-			mainForm.Text = mainForm.TrayIcon.Text = text;
+			mainForm.Text = mainForm.TrayIcon.Text = title;
 		}
 
 		private void BuildTrayMenu()

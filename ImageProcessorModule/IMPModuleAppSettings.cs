@@ -5,7 +5,7 @@ using System;
 
 namespace ImageProcessorModule
 {
-    public class IMPModuleAppSettings : Mars.Common.Profiles.ModuleAppSettings
+    public class IMPModuleAppSettings : ModuleAppSettings
     {
     	#region Events
 

@@ -146,7 +146,7 @@ namespace ImageProcessorModule
 
             AdjustColours(result, settings);
 
-            if (settings.ResizingEnabled && (settings.EnlargeEnabled || !result.Size.FillsIn(settings.ResultSize)))
+            if (settings.ResizingEnabled && (settings.EnlargeEnabled || !result.Size.FitsIn(settings.ResultSize)))
             {
                 using (var source = new Image<Bgr, byte>(result))
                 using (var resized = new ImageResizer().Resize(source, settings.ResultSize))

@@ -78,7 +78,7 @@ namespace ImageProcessorModule
                 {
                     crop = new ResizableRectangle(processor.CropRectangle);
                     crop.SetControl(picture);
-                    crop.OnChanged += OnCropChanged;
+                    crop.Changed += OnCropChanged;
                 }
             }
 

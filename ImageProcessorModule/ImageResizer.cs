@@ -25,7 +25,7 @@ namespace ImageProcessorModule
 
             // One candidate uses the full width, the other the full height. A 400x300 image with
             // 200x200 bounds gives 200x150 and 267x200.
-            var resultSize = ratioWidth.FillsIn(bounds) ? ratioWidth : ratioHeight;
+            var resultSize = ratioWidth.FitsIn(bounds) ? ratioWidth : ratioHeight;
 
             // Rounding can leave the result one pixel short of the bounds on one side. That pixel
             // is given back here.

@@ -36,7 +36,7 @@ namespace ImageProcessorModule
         private bool mMove;
         private int oldX, oldY;
 
-        public  event           EventHandler<EventArgs> OnChanged;
+        public  event           EventHandler<EventArgs> Changed;
         private PosSizableRect  nodeSelected = PosSizableRect.None;
 
         private bool enabled = true;
@@ -103,7 +103,7 @@ namespace ImageProcessorModule
             // A handle wins over the body. Handles sit on the edges and partly inside the
             // rectangle, so this order keeps corner presses from becoming moves.
             nodeSelected = this.GetNodeSelectable(e.Location);
-            if (rect.Contains(new Point(e.X, e.Y))) mMove = true;
+            if (rect.Contains(e.Location)) mMove = true;
             oldX = e.X;
             oldY = e.Y;
         }
@@ -120,7 +120,7 @@ namespace ImageProcessorModule
             // The cursor follows every move, but the rectangle changes only while the button is
             // held.
             if (!mIsClick) return;
-            this.TransformRectangle(new Point(e.X, e.Y));            
+            this.TransformRectangle(e.Location);            
             mControl.Invalidate();
         }
         #endregion
@@ -148,16 +148,16 @@ namespace ImageProcessorModule
             // is resized later.
             LimitRectangle = new Rectangle(0, 0, mControl.Width, mControl.Height);
 
-            if (OnChanged != null) OnChanged(this, EventArgs.Empty);
+            if (Changed != null) Changed(this, EventArgs.Empty);
         }
 
-        private void TransformRectangle(Point e)
+        private void TransformRectangle(Point location)
         {
             // Kept so that a step leaving the rectangle narrower or shorter than 12 px can be
             // undone.
             var rectOld = rect;
-            var deltaX = e.X - oldX;
-            var deltaY = e.Y - oldY;
+            var deltaX = location.X - oldX;
+            var deltaY = location.Y - oldY;
 
             // Each flag says whether that edge, moved by the full delta, stays inside
             // LimitRectangle. An edge that would cross is not moved at all for this event rather
@@ -165,7 +165,7 @@ namespace ImageProcessorModule
             // leaves the bottom at 98.
             var up = ((rect.Y + deltaY) >= LimitRectangle.Y);
             var left = ((rect.X + deltaX) >= LimitRectangle.X);
-            var buttom = ((rect.Y + rect.Height + deltaY - LimitRectangle.Y) <= LimitRectangle.Height);
+            var bottom = ((rect.Y + rect.Height + deltaY - LimitRectangle.Y) <= LimitRectangle.Height);
             var right = ((rect.X + rect.Width + deltaX - LimitRectangle.X) <= LimitRectangle.Width);
 
             switch (nodeSelected)
@@ -195,10 +195,10 @@ namespace ImageProcessorModule
                         rect.Width -= deltaX;
                         rect.X += deltaX;
                     }
-                    if (buttom) rect.Height += deltaY;
+                    if (bottom) rect.Height += deltaY;
                     break;
                 case PosSizableRect.BottomMiddle:
-                    if (buttom) rect.Height += deltaY;
+                    if (bottom) rect.Height += deltaY;
                     break;
                 case PosSizableRect.RightUp:
                     if (right) rect.Width += deltaX;
@@ -210,7 +210,7 @@ namespace ImageProcessorModule
                     break;
                 case PosSizableRect.RightBottom:
                     if (right) rect.Width += deltaX;
-                    if (buttom) rect.Height += deltaY;
+                    if (bottom) rect.Height += deltaY;
                     break;
                 case PosSizableRect.RightMiddle:
                     if (right) rect.Width += deltaX;
@@ -228,7 +228,7 @@ namespace ImageProcessorModule
                         // Each axis is checked on its own, so a move blocked vertically still
                         // slides horizontally along the limit.
                         deltaX = (deltaX < 0) ? ((left) ? deltaX : 0) : ((right) ?deltaX : 0);
-                        deltaY = (deltaY < 0) ? ((up) ? deltaY : 0) : ((buttom) ? deltaY : 0);
+                        deltaY = (deltaY < 0) ? ((up) ? deltaY : 0) : ((bottom) ? deltaY : 0);
 
                         rect.X += deltaX;
                         rect.Y += deltaY;
@@ -240,13 +240,13 @@ namespace ImageProcessorModule
             // change on the other axis.
             if ((rect.Width < 12) || (rect.Height < 12)) rect = rectOld;
 
-            // OnChanged fires only when the rectangle actually differs from before this step.
-            if ((rect != rectOld) && (OnChanged != null)) OnChanged(this, EventArgs.Empty);
+            // Changed fires only when the rectangle actually differs from before this step.
+            if ((rect != rectOld) && (Changed != null)) Changed(this, EventArgs.Empty);
 
             // The reference point advances even when the step was blocked or reverted, so the
             // pointer's offset from the handle persists afterwards.
-            oldX = e.X;
-            oldY = e.Y;
+            oldX = location.X;
+            oldY = location.Y;
         }
 
         private Rectangle GetRect(PosSizableRect p)

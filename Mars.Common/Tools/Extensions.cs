@@ -9,7 +9,7 @@ namespace Mars.Common.Tools
         /// <summary>
         /// True when the size fits inside the bounds.
         /// </summary>
-        public static bool FillsIn(this Size size, Size bounds)
+        public static bool FitsIn(this Size size, Size bounds)
         {
             return size.Width <= bounds.Width && size.Height <= bounds.Height;
         }

@@ -804,9 +804,6 @@ namespace Mars.inPhoto.Core.UI
 			miNewProfile.Enabled = !locked;
 			miUpdateProfile.Enabled = !locked;
 			miProfileManager.Enabled = !locked;
-			miOptions.Enabled = !locked;
-			miProcessingSettings.Enabled = !locked;
-			btnProcessingSettings.Enabled = !locked;
 
 			UpdateInterface();
 
